@@ -1,0 +1,5 @@
+using Melnevia.Chat.Abstraction.Base;
+
+namespace Diagnostics;
+
+public class DiagnosticsInfo : BasePayload;

@@ -1,0 +1,10 @@
+namespace Melnevia.Chat.Abstraction.Client;
+
+
+public interface ISecureLocalStorageProvider
+{
+    /// <summary>
+    /// Storage is scoped per user and per app.
+    /// </summary>
+    IUserStorage GetStorage(string userId, string appId);
+}

@@ -1,0 +1,8 @@
+namespace Melnevia.Chat.Abstraction.Exceptions;
+
+public class DeviceStorageNotAvailable : MelneviaException
+{
+    public DeviceStorageNotAvailable() : base("")
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Melnevia.Chat.Abstraction;
+
+using Models;
+
+public interface IContext
+{
+    UserReference User { get; }
+    string CurrentCulture { get; }
+}

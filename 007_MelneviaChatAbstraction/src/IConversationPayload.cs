@@ -1,0 +1,6 @@
+namespace Melnevia.Chat.Abstraction;
+
+public interface IConversationPayload : IPayload
+{
+    string ConversationId { get; set; }
+}

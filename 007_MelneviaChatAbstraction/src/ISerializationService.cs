@@ -1,0 +1,6 @@
+namespace Melnevia.Chat.Abstraction;
+
+public interface ISerializationService
+{
+    string GetJsonSchema<T>();
+}

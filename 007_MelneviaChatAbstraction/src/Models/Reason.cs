@@ -1,0 +1,13 @@
+namespace Melnevia.Chat.Abstraction.Models;
+
+/// <summary>
+/// The first member, UnknownError, is the default value 0.
+/// </summary>
+public enum Reason
+{
+    UnknownError,
+    WrongIp,
+    TimeOut,
+    ConnectionInProgress,
+    ClientDisconnect,
+}

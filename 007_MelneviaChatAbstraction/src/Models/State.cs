@@ -1,0 +1,12 @@
+namespace Melnevia.Chat.Abstraction.Models;
+
+/// <summary>
+/// Connected is the first member, so a default State reads as Connected.
+/// </summary>
+public enum State
+{
+    Connected,
+    Connecting,
+    Failed,
+    Disconnected,
+}

@@ -1,0 +1,28 @@
+using Melnevia.Chat.Abstraction.Base;
+
+namespace Melnevia.Chat.Client.Components.Apps.Settings;
+
+/// <summary>
+/// Snapshot built by SettingsApp.Diagnostics. The display control shows "&lt;empty&gt;" for any
+/// blank text field.
+/// </summary>
+public class DiagnosticsResponse : BasePayload
+{
+
+    public bool ClientIsConnected { get; set; }
+
+
+    public string ClientState { get; set; }
+
+
+    public string DeviceInfo { get; set; } = string.Empty;
+
+    public string LocalStorageInfo { get; set; } = string.Empty;
+
+    public string LogFilePath { get; set; } = string.Empty;
+
+    public string MelneviaId { get; set; } = string.Empty;
+
+    public string DeviceStorageInfo { get; internal set; }
+    public string ExeFilePath { get; set; } = string.Empty;
+}

@@ -1,0 +1,3 @@
+namespace Melnevia.Chat.Client.Components;
+
+public partial class DeviceMain;

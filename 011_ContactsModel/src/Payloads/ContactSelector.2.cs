@@ -1,0 +1,10 @@
+using Melnevia.Chat.Abstraction.Base;
+
+namespace Contacts.Model.Payloads;
+
+/// <summary>
+/// Payload carrying one Contact, with room for an error.
+/// </summary>
+public class ContactSelector : BasePayloadWithError<Contact>
+{
+}

@@ -1,0 +1,8 @@
+using Melnevia.Chat.Abstraction.Base;
+
+namespace Contacts.Model;
+
+/// <summary>
+/// Request payload with no typed data of its own.
+/// </summary>
+public class RequestGetMelneviaContact: BasePayload;

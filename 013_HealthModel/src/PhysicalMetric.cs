@@ -1,0 +1,20 @@
+namespace Health.Model;
+
+/// <summary>
+/// Enum representing different types of physical activity measurements
+/// </summary>
+public enum PhysicalMetric
+{
+    /// <summary>
+    /// Values follow declaration order from zero, so add new members only at the end.
+    /// </summary>
+    Steps,
+    Distance,
+    CaloriesBurned,
+    HeartRate,
+    BloodPressureSystolic,
+    BloodPressureDiastolic,
+    Weight,
+    Height,
+    SleepHours
+}

@@ -1,0 +1,16 @@
+using Microsoft.Extensions.DependencyInjection;
+using Profile.Model;
+using Melnevia.Chat.Abstraction;
+using Melnevia.Chat.Abstraction.Server;
+using Melnevia.Chat.Base.Server.Abstractions;
+
+namespace Profile.Server;
+
+public static class IoC
+{
+    public static void AddServerProfileApp(this IServiceCollection services)
+    {
+        // One shared instance serves every request, so keep per-request state out.
+        services.AddSingleton<IApp, ProfileApp>();
+    }
+}

@@ -1,0 +1,5 @@
+namespace Melnevia.Chat.Client.Controls.Dialogs;
+
+public partial class OpenUrl
+{
+}

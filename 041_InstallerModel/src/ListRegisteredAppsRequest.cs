@@ -1,0 +1,7 @@
+using Melnevia.Chat.Abstraction.Base;
+
+namespace Installer.Model;
+/// <summary>
+/// Has no fields of its own.
+/// </summary>
+public class ListRegisteredAppsRequest: BasePayload{}

@@ -1,0 +1,3 @@
+global using Chat.Client;
+
+global using Melnevia.Chat.Base.Attributes;

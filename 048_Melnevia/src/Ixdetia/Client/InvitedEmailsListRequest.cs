@@ -1,0 +1,11 @@
+using Melnevia.Chat.Abstraction.Base;
+using Melnevia.Chat.Abstraction.Base.Response;
+
+namespace Ixdetia.Client;
+
+/// <summary>
+/// The payload carries a list of e-mail address strings as its typed content.
+/// </summary>
+public class InvitedEmailsListRequest : BasePayload<List<string>>
+{
+}
