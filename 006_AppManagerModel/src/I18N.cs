@@ -6,9 +6,9 @@ namespace AppManager.Model;
 /// Holds the Polish strings for this add-on, one entry set per culture key such as "pl-PL"; other
 /// cultures have no entries here.
 /// </summary>
-internal class I18N
+public class I18N
 {
-    internal static TranslationSet set = new TranslationSet
+    public static TranslationSet set = new TranslationSet
     {
         Translations = new()
         {

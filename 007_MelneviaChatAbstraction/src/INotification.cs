@@ -9,6 +9,15 @@ public enum NotificationType
     ActionStopped,
     OpenApplication,
     Share,
+    Edit,
+    Progress,
+    // Names the dialog service raises and its screens read for the same notifications.
+    StartAction = ActionStarted,
+    Waiting = ActionStarted,
+    StopAction = ActionStopped,
+    End = ActionStopped,
+    Info = Prompt,
+    Request = Edit,
 }
 
 public interface INotification
@@ -17,6 +26,10 @@ public interface INotification
     string Content { get; set; }
     Type Prompt { get; set; }
     IPayload? Data { get; set; }
+    /// <summary>
+    /// Fraction from 0 to 1 for Progress notifications.
+    /// </summary>
+    double? Progress { get; set; }
 }
 
 /// <summary>

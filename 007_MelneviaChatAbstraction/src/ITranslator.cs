@@ -10,3 +10,10 @@ public interface ITranslator
     string FormatWithCulture(string culture, string code, params object[] args);
     string Format(string code, params object[] args);
 }
+
+/// <summary>
+/// Translator whose texts come from the resource class T.
+/// </summary>
+public interface ITranslator<T> : ITranslator
+{
+}

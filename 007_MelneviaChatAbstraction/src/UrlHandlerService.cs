@@ -6,6 +6,9 @@ public enum MelneviaAction
     NotSet,
     Show,
     LoadAndShow,
+    // Names the link server uses: data links, and the answer for an unknown link.
+    NotId = LoadAndShow,
+    NOT_ACTION = NotSet,
 }
 
 public class UrlHandlerService

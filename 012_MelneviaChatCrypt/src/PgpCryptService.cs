@@ -1,12 +1,10 @@
 using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.Client;
-using Melnevia.Chat.Abstraction.Attributes;
 
 using Melnevia.Chat.Common;
 using Melnevia.Chat.Abstraction.Exceptions;
 using Melnevia.Chat.Abstraction.Extensions;
 
-using Melnevia.Chat.Common.Extensions;
 using Melnevia.Chat.Abstraction.Models;
 using Melnevia.Chat.Client.Logic;
 using Melnevia.Chat.Base.I18N;

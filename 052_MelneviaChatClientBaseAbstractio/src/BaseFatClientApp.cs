@@ -16,6 +16,6 @@ namespace Melnevia.Chat.Client.Base.Abstractions;
 /// This base implementation hands down all implementations
 /// entirely without checks.
 /// </summary>
-public abstract class BaseFatClientApp(string translationResource) : BaseApp<IFatClientContext>(new TranslatorWithNamesResource(translationResource)), IMelneviaClientApp
+public abstract class BaseFatClientApp(ITranslator? translator = null) : BaseApp<IFatClientContext>(translator), IMelneviaClientApp
 {
 }

@@ -10,7 +10,7 @@ namespace Melnevia.Chat.Client.Base.Abstractions;
 /// Base Blazor component that renders a payload of type T inside a bordered div; subclasses
 /// override Render to supply the markup.
 /// </summary>
-public class BasePayloadControl<T> : ComponentBase, IMelneviaPayloadControl
+public class BasePayloadControl<T> : ComponentBase, IMelneviaPayloadControl, IBasePayloadControl
     where T : class, IPayload
 {
     [Inject]

@@ -15,6 +15,7 @@ public class Notification : INotification
     public string? Content { get; set; }
     public Type? Prompt { get; set; }
     public IPayload? Data { get; set; }
+    public double? Progress { get; set; }
 }
 
 public class Notification<T> : Notification, INotification<T>

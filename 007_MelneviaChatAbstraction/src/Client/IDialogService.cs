@@ -47,6 +47,11 @@ public interface IDialogService
 
     void EndAction();
 
+    /// <summary>
+    /// Reports progress of the running action, value from 0 to 1, with an optional text.
+    /// </summary>
+    void ReportProgress(double value, string? text);
+
     void RequestLoginPrompt(string returnUrl = null);
 
     /// <summary>

@@ -10,4 +10,10 @@ public enum Reason
     TimeOut,
     ConnectionInProgress,
     ClientDisconnect,
+    Authentication,
+    // Names the MQTT transport reports for the same reasons.
+    TransportUnknown = UnknownError,
+    ConnectionTimeout = TimeOut,
+    Connecting = ConnectionInProgress,
+    Disconnected = ClientDisconnect,
 }

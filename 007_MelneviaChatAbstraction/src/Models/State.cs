@@ -9,4 +9,9 @@ public enum State
     Connecting,
     Failed,
     Disconnected,
+    MisConfigured,
+    // Names the client and its screens read for the same states.
+    Closed = Disconnected,
+    ForceClose = MisConfigured,
+    Denied = MisConfigured,
 }

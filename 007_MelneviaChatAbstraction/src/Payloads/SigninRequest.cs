@@ -11,7 +11,7 @@ public class SignInRequest : BasePayload
 /// </summary>
 public class SignInResponse : BasePayload, ITranslatableError
 {
-    public enum Status {Success, Failed }
+    public enum Status {Success, Failed, OK = Success, Error = Failed }
     
     public Status State { get; set; } = Status.Failed;
     public string Code { get; set; }

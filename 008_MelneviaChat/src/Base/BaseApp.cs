@@ -2,6 +2,7 @@ using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.AppsDescription;
 using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Abstraction.Exceptions;
+using Melnevia.Chat.Abstraction.Server;
 using Melnevia.Chat.Base.I18N;
 using Melnevia.Chat.Common;
 

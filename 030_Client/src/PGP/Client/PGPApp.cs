@@ -1,14 +1,9 @@
 using System.Threading.Tasks;
 
 using Melnevia.Chat.Abstraction;
-using Melnevia.Chat.Abstraction.Messages.Admin;
-using Melnevia.Chat.Abstraction.Status;
 using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Client.Base.Abstractions;
 using Melnevia.Chat.Base.I18N;
-using Melnevia.Chat.Base.Market;
-using Melnevia.Chat.Base.Status;
-using Melnevia.Chat.Base.Tasks;
 
 using static Melnevia.Chat.Crypt.I18N;
 
