@@ -2,6 +2,10 @@ namespace Contacts.Model;
 
 public class Email : BaseContactDetail<string>
 {
+    public Email(string data) : base(data)
+    {
+    }
+
     /// <summary>
     /// Two Email objects are equal when their addresses match ignoring case.
     /// </summary>

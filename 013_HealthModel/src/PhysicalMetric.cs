@@ -16,5 +16,10 @@ public enum PhysicalMetric
     BloodPressureDiastolic,
     Weight,
     Height,
-    SleepHours
+    SleepHours,
+    Energy,
+    BloodOxygen,
+    // Names the device providers use for the same metrics.
+    Calories = CaloriesBurned,
+    SleepDuration = SleepHours,
 }

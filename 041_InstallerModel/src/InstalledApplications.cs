@@ -11,7 +11,11 @@ public class InstallationReference
     {
         GitHubRelease,
         RegisteredGithub,
-        LocalDll
+        LocalDll,
+        Web,
+        // Names the installer apps use for the same sources.
+        GithubPackage = GitHubRelease,
+        RegisteredApp = RegisteredGithub,
     }
     public TypeEnum Type { get; set; } = TypeEnum.GitHubRelease;
     public string RepositoryName { get; set; } = string.Empty;

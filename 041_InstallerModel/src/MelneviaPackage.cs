@@ -7,7 +7,9 @@ namespace Installer.Model;
 /// </summary>
 public enum PackageType
 {
-    BinaryCSharp
+    BinaryCSharp,
+    // Name the installer uses for a package holding an app's DLL.
+    App = BinaryCSharp,
 }
 
 public class MelneviaPackage : BasePayloadEntity

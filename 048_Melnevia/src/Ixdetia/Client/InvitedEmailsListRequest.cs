@@ -1,5 +1,4 @@
 using Melnevia.Chat.Abstraction.Base;
-using Melnevia.Chat.Abstraction.Base.Response;
 
 namespace Ixdetia.Client;
 

@@ -2,7 +2,7 @@ namespace Melnevia.Chat.Ixdetia;
 
 using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.Base;
-using Ixdetia.Model;
+using global::Ixdetia.Model;
 
 /// <summary>
 /// Email defaults to an empty string, while Id, Creator and DisplayName are left null until set.

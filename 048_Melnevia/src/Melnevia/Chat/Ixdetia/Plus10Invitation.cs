@@ -2,7 +2,7 @@ namespace Melnevia.Chat.Ixdetia;
 
 using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.Base;
-using Ixdetia.Model;
+using global::Ixdetia.Model;
 
 public class Plus10Invitation: BasePayloadWithError, IEntity
 {
@@ -30,6 +30,11 @@ public class Plus10Invitation: BasePayloadWithError, IEntity
         Pending,
         Accepted,
         Rejected,
-        Canceled
+        Canceled,
+        // Names the Plus10 apps use for the same states: a free slot, a sent invitation, a removed one.
+        New = NotUsed,
+        Available = NotUsed,
+        Sent = Pending,
+        VirtuallyRemoved = Canceled,
     }
 }
