@@ -69,6 +69,13 @@ namespace Melnevia.Chat.Client.Controls
         => OnDialogRequested?.Invoke(this, new Base.Abstractions.Notification(null)
         { Type = NotificationType.StopAction});
 
+        /// <summary>
+        /// The text travels as the notification's Content, beside the 0 to 1 value.
+        /// </summary>
+        public void ReportProgress(double value, string? text)
+        => OnDialogRequested?.Invoke(this, new Base.Abstractions.Notification(text)
+        { Type = NotificationType.Progress, Progress = value });
+
 
         /// <summary>
         /// Returns null whenever the action throws. EndAction sits in finally so every StartAction
@@ -146,16 +153,17 @@ namespace Melnevia.Chat.Client.Controls
         }
 
         /// <summary>
-        /// This overload skips the '/' check done by the single-argument overload.
+        /// This overload skips the '/' check done by the single-argument overload. A chat id opens
+        /// the application in that chat.
         /// </summary>
-        public void OpenApplication(string applicationId, string? actionName)
+        public void OpenApplication(string applicationId, string? actionName, string? chatId = null)
         {
            
             OnDialogRequested?.Invoke(this, new Base.Abstractions.Notification(null)
             {
                 Type = NotificationType.OpenApplication,
                 Prompt = typeof(T),
-                Data = new OpenApplicationRequest() { ApplicationId = applicationId, ActionName = actionName },
+                Data = new OpenApplicationRequest() { ApplicationId = applicationId, ActionName = actionName, ChatId = chatId },
             });
         }
 

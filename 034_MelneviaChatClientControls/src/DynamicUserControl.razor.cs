@@ -27,6 +27,12 @@ namespace Melnevia.Chat.Client.Controls
         public IPayload? Data { get; set; }
 
         /// <summary>
+        /// The chat the shown payload belongs to, if any.
+        /// </summary>
+        [Parameter]
+        public string? ChatId { get; set; }
+
+        /// <summary>
         /// Valid only after the first render has captured the reference. Before that, it throws
         /// NullReferenceException.
         /// </summary>

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.AppsDescription;
-using Melnevia.Chat.Client.Services;
 using Melnevia.Chat.Abstraction.Client;
 
 namespace Melnevia.Chat.Client.Controls;

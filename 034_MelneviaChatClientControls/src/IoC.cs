@@ -13,6 +13,9 @@ namespace Melnevia.Chat.Client.Controls
         public static IServiceCollection AddClientControls(this IServiceCollection services)
         {
             services.AddTranslations<Controls.T>();
+            services.AddTranslations<Dialogs.ConnectionError>();
+            services.AddTranslations<Dialogs.RunActionError>();
+            services.AddTranslations<Dialogs.YesNoControl>();
 
             // Register the Melnevia JS interop as scoped service implementing IJSEngine
             services.AddScoped<IJSEngine, MelneviaJsInterop>();

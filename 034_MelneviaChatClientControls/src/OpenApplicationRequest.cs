@@ -11,5 +11,7 @@ namespace Melnevia.Chat.Client.Controls
         public string? ApplicationId { get; set; }
 
         public string? ActionName { get; set; }
+
+        public string? ChatId { get; set; }
     }
 }

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Logging;
 using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.AppsDescription;
-using Melnevia.Chat.Client.Services;
 using Melnevia.Chat.Common;
 using Melnevia.Chat.Abstraction.Client;
 

@@ -63,5 +63,5 @@ public interface IDialogService
     /// </summary>
     void YesNo(string s, string applicationId, string yesActionName);
     void OpenApplication(string applicationId);
-    void OpenApplication(string applicationId, string actionName);
+    void OpenApplication(string applicationId, string actionName, string? chatId = null);
 }
