@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Melnevia.Chat.Abstraction.Client;
-using Melnevia.Chat.Abstraction.Common;
 using Melnevia.Chat.Client.Base.Abstractions;
 using Melnevia.Chat.JSApplication;
 using Melnevia.Chat.JSApplication.Models;
