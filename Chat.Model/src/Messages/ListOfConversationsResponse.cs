@@ -1,0 +1,8 @@
+using Melnevia.Chat.Abstraction.Base;
+
+namespace Chat.Model.Messages;
+
+public class ListOfConversationsResponse : BasePayloadWithError
+{
+    public List<ConversationReference> Conversations { get; set; } = [];
+}
