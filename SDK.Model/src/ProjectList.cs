@@ -1,0 +1,7 @@
+using Melnevia.Chat.Abstraction.Base;
+
+namespace SDK.Model;
+
+public class ProjectList : BasePayload<List<MelneviaApplicationProject>>
+{
+}
