@@ -151,7 +151,8 @@ public class StorageApp(ITypeResolver typeResolver, IRepoProvider repoProvider, 
 
             postData.MelneviaUserId = context.MelneviaIdSender;
 
-            var allowed = ValidateAllowed<StoreInStoreResult>(postData.ApplicationId, arg2.TypeName, arg2);
+            // Built-in types need no registry check; only types of app registrations are validated.
+            var allowed = typeResolver.Resolve(arg2.TypeName) != null ? null : ValidateAllowed<StoreInStoreResult>(postData.ApplicationId, arg2.TypeName, arg2);
             if (allowed != null)
                 return allowed;
 

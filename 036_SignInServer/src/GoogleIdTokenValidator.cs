@@ -7,7 +7,7 @@ namespace SignIn.Server;
 
 public class GoogleIdTokenValidator : IGoogleIdTokenValidator
 {
-    public async Task<(string Email, string? Name)?> GetVerifiedInfoAsync(
+    public async Task<(string Email, string? DisplayName)?> GetVerifiedInfoAsync(
         string idToken,
         IReadOnlyCollection<string> allowedAudiences,
         CancellationToken cancellationToken = default)

@@ -10,6 +10,12 @@ namespace SignIn.Server;
 public static class I18N
 {
     /// <summary>
+    /// A culture with no texts of its own (the invariant culture of a host without LANG among
+    /// them) falls back to the invariant entries: the English ones.
+    /// </summary>
+    static I18N() => SignInSet.Translations[""] = SignInSet.Translations["en-US"];
+
+    /// <summary>
     /// Both cultures carry the same set of keys, so a key added to one should also be added to the
     /// other. Some keys share a text, such as SignInEmailNotValid and TokenEmailNotValid, but they
     /// stay separate entries so each can be reworded on its own. In TokenEmailHtml, {0} is where

@@ -15,7 +15,6 @@ using Melnevia.Chat.Base.Server.Abstractions;
 using Melnevia.Chat.Base.Server.Models;
 using Melnevia.Chat.Ixdetia;
 using SignIn.Model;
-using SignIn.Model.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Runtime.ConstrainedExecution;
@@ -121,7 +120,7 @@ public class SignInApp : BaseServerApp
         if (emailProfile?.MelneviaUserId == null)
         {
             var pendingInvitation = ((IBaseRepository<Melnevia.Chat.Abstraction.IEntity>)ctx.Repository)
-                .Find<Plus10Invitation>(i => i.EmailAddres == normalizedEmail && i.State == Plus10Invitation.InvitationState.Pending)
+                .Find<Plus10Invitation>(i => i.EmailAddres == normalizedEmail && i.State == Plus10Invitation.Status.Sent)
                 .FirstOrDefault();
 
             if (pendingInvitation == null || pendingInvitation.Id == null)

@@ -55,7 +55,7 @@ public class ContactsApp: BaseServerApp
         await ctx.Comms.Send(new LetsBeFriendsQuestion
         {
             From = ctx.User,
-        }, u.Id);
+        }, u.MelneviaUserId);
 
         return response;
     }

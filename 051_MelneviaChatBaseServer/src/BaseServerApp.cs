@@ -5,9 +5,6 @@ using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.AppsDescription;
 using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Abstraction.Server;
-using Melnevia.Chat.Base.Base;
-using Melnevia.Chat.Shared.Abstractions;
-using Melnevia.Chat.Tools;
 
 #endregion
 

@@ -14,6 +14,11 @@ public class ServerControlService(ILogger<ServerControlService> logger) : IContr
     //no control for the server
   }
 
+  /// <summary>
+  /// The server shows nothing, so no control is ever found.
+  /// </summary>
+  public IEnumerable<IControlDefinition> GetControlsShowing(Type controlType) => [];
+
   public void RegisterControls(IApp application)
   {
     // Null from GetControls means no controls; ToList enumerates once, so Any and Select see the

@@ -5,7 +5,7 @@ using Melnevia.Chat.Base.Server.Models;
 
 namespace Melnevia.Chat.Server.Logic;
 
-internal class UserSessions : IUserSessions
+public class UserSessions : IUserSessions
 {
     /// <summary>
     /// 7200 minutes is five days.

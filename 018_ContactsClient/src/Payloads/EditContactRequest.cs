@@ -9,6 +9,6 @@ namespace Contacts.Client.Payloads
         /// <summary>
         /// Carries the changed entry; no default is set, so it starts null.
         /// </summary>
-        public Model.Contact Contact { get; set; }
+        public Contacts.Model.Contact Contact { get; set; }
     }
 }

@@ -4,12 +4,12 @@ using Melnevia.Chat.Base;
 
 namespace Contacts.Client.Payloads
 {
-    public class EditContactResponse : BasePayloadWithError<Model.Contact>
+    public class EditContactResponse : BasePayloadWithError<Contacts.Model.Contact>
     {
         public EditContactResponse()
         {
             // Starts with an empty Contact, so a new response never holds null here.
-            D = new Model.Contact();
+            D = new Contacts.Model.Contact();
         }
     }
 }

@@ -1,10 +1,3 @@
-#region
-
-using Melnevia.Chat.Base.Base;
-using Melnevia.Chat.Shared.Abstractions;
-
-#endregion
-
 namespace Melnevia.Chat.Base.Server.Abstractions;
 
 /// <summary>
@@ -13,4 +6,11 @@ namespace Melnevia.Chat.Base.Server.Abstractions;
 public interface IEmailValidator : IValidator
 {
 	bool IsEmailValid(string email);
+}
+
+/// <summary>
+/// Marker shared by validators.
+/// </summary>
+public interface IValidator
+{
 }

@@ -24,4 +24,8 @@ public interface IMelneviaUserService
 	/// Stores a public key string for the user with that id.
 	/// </summary>
 	Task UpdatePublicKey(IMelneviaServerContext context, string melneviaId, string rsaKey);
+	/// <summary>
+	/// Creates the feed user of an app (and its AppFeedEntity) when it does not exist yet.
+	/// </summary>
+	Task EnsureFeedUser(string feedUserId, string displayName);
 }
