@@ -6,7 +6,6 @@ using Melnevia.Chat.Applications;
 using Melnevia.Chat.Client.Components.Logic;
 using Melnevia.Chat.Client.Logic;
 using Melnevia.Chat.Client.Shared;
-using Melnevia.Chat.Environment;
 using Melnevia.Chat.Logging;
 using Melnevia.Chat.Transport;
 
@@ -33,7 +32,7 @@ public static class MauiProgram
         // Hooked before the build, but DialogService stays null until it is resolved below, so
         // earlier failures reach only the console.
         MauiExceptions.UnhandledException += MauiExceptionsOnUnhandledException;
-        var builder = MauiApp.CreateBuilder(autostart: true);
+        var builder = MauiApp.CreateBuilder(useDefaults: true);
         builder.UseMauiApp<App>().ConfigureFonts(fonts =>
         {
             fonts.AddFont("OpenSans-Regular.ttf", "OpenSansRegular");
@@ -44,7 +43,7 @@ public static class MauiProgram
         builder.Services.EnableLogging();
         builder.Services.AddLocalization();
 
-        builder.Services.AddLocalDeviceProviders();
+        builder.Services.AddLocalDeciveProviders();
         builder.Services.AddMelneviaMobileClient();
 
         builder.Services.AddFatClientApps<ContactsProvider>();

@@ -25,6 +25,7 @@ namespace Melnevia.Chat.Client.Logic
 
             // Diagnostics.
             services.AddSingleton<IWindowHandler, WindowHandler>();
+            services.AddDiagnostics();
 
             // Device info.
             services.AddSingleton<IInstanceInfo, MauiDeviceInfo>();

@@ -2,8 +2,10 @@
 
 using System.Runtime.ExceptionServices;
 
+#if WINDOWS
 // Name some of these so they don’t clash any of the others.
 using AppInstance = Microsoft.Windows.AppLifecycle.AppInstance;
+#endif
 
 #endregion Using Directives
 
@@ -28,9 +30,12 @@ public static class MauiExceptions
             UnhandledException?.Invoke(sender, args);
         };
 
+#if WINDOWS
         HandleWindowsExceptions();
+#endif
     }
 
+#if WINDOWS
     static void HandleWindowsExceptions()
     {
         // Only the most recent first-chance exception is kept. Any later exception overwrites it.
@@ -56,4 +61,5 @@ public static class MauiExceptions
             UnhandledException?.Invoke(sender, new System.UnhandledExceptionEventArgs(e.ExceptionObject, true));
         };
     }
+#endif
 }

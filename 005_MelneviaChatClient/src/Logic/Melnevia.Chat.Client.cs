@@ -56,7 +56,11 @@ public class MauiFileSystem: IDeviceStorage
     private static string GetLocalFilePath(string filename)
     {
         // Get the path to the app's data directory
+#if ANDROID || IOS || MACCATALYST || WINDOWS
         string appDataPath = FileSystem.AppDataDirectory;
+#else
+        string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+#endif
 
         // Combine with filename to get full path
         string subfoldername = "Melnevia.Chat.Client";

@@ -1,7 +1,5 @@
 namespace Melnevia.Chat.Client.Logic;
 
-using Melnevia.Chat.Client.Components.Artifacts;
-
 /// <summary>
 /// Handler for window operations in the Melnevia Chat Client.
 /// Makes a screenshot and Resizes the app window.
@@ -21,7 +19,12 @@ public class WindowHandler: Diagnostics.IWindowHandler
     public async Task<string?> ScreenShotBase64()
     {
         // Returns null on platforms where capture is not supported.
+#if ANDROID || IOS || MACCATALYST || WINDOWS
         if (Microsoft.Maui.Media.Screenshot.Default.IsCaptureSupported)
+#else
+        // Plain .NET has no screen to capture.
+        if (false)
+#endif
         {
             // The app's stream is copied into a fresh buffer so ToArray holds exactly the captured
             // bytes.

@@ -1,0 +1,42 @@
+// Stand-in for the MAUI platform heads (Platforms/Android, iOS, MacCatalyst, Windows), which are not
+// here: it starts the client on this machine as a platform does. Its settings (appsettings.json
+// beside it, each overridable by an environment variable such as MELNEVIA_Broker__Port=1884): the
+// broker (the server stand-in's), the port the page is served on (0: a free one) and the file of the
+// phone-book stand-in. preInit points MainHelpers at that broker before MauiProgram.CreateMauiApp
+// registers anything; then the app creates its window, whose page holds the BlazorWebView, and the
+// BlazorWebView stand-in serves it for a browser. The command-line arguments are the app's own, as
+// on a desktop: MauiProgram hands them to ConfigureAutostart (e.g. "workflow flow.json").
+using Melnevia.Chat.Client;
+using Melnevia.Chat.Client.Logic;
+using Melnevia.Chat.Client.Shared;
+using Microsoft.AspNetCore.Components.WebView.Maui;
+using Microsoft.Extensions.Configuration;
+
+var settings = new ConfigurationBuilder()
+    .AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json"), optional: true)
+    .AddEnvironmentVariables("MELNEVIA_")
+    .Build();
+
+var app = MauiProgram.CreateMauiApp(preInit: () =>
+{
+    MainHelpers.Url = settings["Broker:Url"] ?? MainHelpers.Url;
+    MainHelpers.Port = settings.GetValue("Broker:Port", MainHelpers.Port);
+    MainHelpers.UseWebSocket = settings.GetValue("Broker:UseWebSocket", MainHelpers.UseWebSocket);
+    if (settings["Contacts:File"] is { } contacts)
+        ContactsProvider.File = Path.Combine(AppContext.BaseDirectory, contacts);
+    return Task.CompletedTask;
+});
+
+var application = app.Services.GetRequiredService<IApplication>();
+var window = (Window)application.CreateWindow(new ActivationState(new MauiContext(app.Services)));
+var webView = (BlazorWebView)((ContentPage)window.Page!).Content;
+var url = await webView.StartAsync(app.Services, settings.GetValue("WebView:Port", 0));
+Console.WriteLine($"Melnevia is running: open {url} in a browser (Ctrl+C stops it).");
+
+var stopped = new TaskCompletionSource();
+Console.CancelKeyPress += (_, e) =>
+{
+    e.Cancel = true;
+    stopped.TrySetResult();
+};
+await stopped.Task;
