@@ -24,6 +24,7 @@ public static class IoC
         services.AddSingleton<IWindowAppManager, WindowAppManager>();
         services.AddScoped<ILocalClientStorageProvider, LocalStore.LocalClientStorageProvider>();
         services.AddScoped<IApplicationRunner, ApplicationRunner>();
+        services.AddScoped<ITaskScheduler, TaskScheduler>();
 
         return services;
     }

@@ -33,7 +33,8 @@ internal class MelneviaClient : IClient
     {
         var session = await _melneviaUserService.LoadSession();
 
-        if (session != null)
+        // LoadSession hands back an empty session when none is stored, so the user id tells.
+        if (!string.IsNullOrWhiteSpace(session?.MelneviaUserId))
         {
             // A stored session raises the status event with IsConnected true, even though the
             // transport may not be connected yet.

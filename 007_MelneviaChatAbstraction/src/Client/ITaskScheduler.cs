@@ -11,5 +11,5 @@ public interface ITaskScheduler
         int intervalMiliseconds)
         where TApp : IApp;
 
-    Task DisableApplicationTask<IApp>(string actionName);
+    Task DisableApplicationTask<TApp>(string actionName) where TApp : IApp;
 }
