@@ -1,13 +1,10 @@
 using System.Security.AccessControl;
 using Ixdetia.Client;
 using Ixdetia.Model;
-using Ixdetia.Model.Commands;
 using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Abstraction;
-using Melnevia.Chat.Client.Abstractions;
 using Melnevia.Chat.Client.Base.Abstractions;
 using Melnevia.Chat.Ixdetia;
-using Melnevia.Chat.Command;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 

@@ -10,10 +10,7 @@ using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Client.Base;
 using Melnevia.Chat.Client.Base.Abstractions;
 using Melnevia.Chat.Client.Controls;
-using Melnevia.Chat.Client.Abstractions;
-using Melnevia.Chat.Command;
 using Ixdetia.Client;
-using Ixdetia.Model.Commands;
 using Ixdetia.GUI;
 namespace Ixdetia.GUI
 {

@@ -1,4 +1,5 @@
 using Melnevia.Chat.Client.Base.Abstractions;
+using Melnevia.Chat.Abstraction.Extensions;
 using Melnevia.Chat.Ixdetia;
 
 namespace Ixdetia.Client;
