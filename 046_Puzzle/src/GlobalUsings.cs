@@ -1,10 +1,7 @@
 global using System.Numerics;
 global using Puzzle.Client;
 global using Melnevia.Chat.Client.Base;
-global using Melnevia.Chat.Client.Core;
-global using Melnevia.Chat.Client.Services;
 global using System.ComponentModel;
 global using Melnevia.Chat.Base;
 global using Melnevia.Chat.Client.Controls;
-global using Melnevia.Chat.Abstraction.Service;
 global using Microsoft.AspNetCore.Components;

@@ -4,7 +4,6 @@ using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Abstraction.Exceptions;
 using Melnevia.Chat.Abstraction.Extensions;
 using Melnevia.Chat.Base;
-using Melnevia.Chat.Base.ThinClient.Extensions;
 using Melnevia.Chat.Client.Base.Abstractions;
 
 namespace Puzzle.Client;
