@@ -22,7 +22,7 @@ public class ChatApp : BaseFatClientApp
     private readonly IWindowAppManager windowAppManager;
     private readonly ICrypt crypt;
 
-    public ChatApp(ITranslator<ClientResources> translator, IClientTransport clientTransport, IWindowAppManager windowAppManager, ICrypt crypt) : base(translator)
+    public ChatApp(ITranslator<ClientResources> translator, IClientTransport clientTransport, IWindowAppManager windowAppManager, ICrypt crypt) : base(new StaticTranslator(I18N.set))
     {
         ClientTransport = clientTransport;
         this.windowAppManager = windowAppManager;
@@ -153,8 +153,8 @@ public class ChatApp : BaseFatClientApp
     {
         if (request == null) return;
 
-        // Only the contact is listed; the conversation is opened with that user.
-        var openConversationRequest = new OpenConversationRequest { Users = [request.MelneviaId] };
+        // The sender and the contact are listed; the conversation is opened between them.
+        var openConversationRequest = new OpenConversationRequest { Users = [context.User.Id, request.MelneviaId] };
         var conversation = await GetConversation(context, openConversationRequest);
 
         // The payload is sent as JSON text so any payload shape fits the same secured field.
