@@ -1,3 +1,2 @@
 global using Chat.Client;
 
-global using Melnevia.Chat.Base.Attributes;

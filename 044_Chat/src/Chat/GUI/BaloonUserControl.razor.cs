@@ -40,8 +40,8 @@ public class BaloonUserControl : BasePayloadControlFatClient<ChatLineView, ChatA
     }
 
     /// <summary>
-    /// Returns an empty string unless reading Payload.D throws, in which case the exception message
-    /// becomes the bubble text.
+    /// Returns Payload.D decrypted; if decrypting throws, the exception message becomes the bubble
+    /// text.
     /// </summary>
     public async Task<string> Get()
     {
@@ -49,7 +49,7 @@ public class BaloonUserControl : BasePayloadControlFatClient<ChatLineView, ChatA
         var result = "";
         try
         {
-            var data = Payload.D;
+            result = await Crypt.Decrypt<string>(Payload.D) ?? "";
         }
         catch (Exception e)
         {

@@ -101,9 +101,10 @@ public class ChatHistory : ComponentBase, IChatWithUser
 
             loadEntries.D.ForEach(e =>
             {
-                var authorId = Data.ConversationData.Entries.FirstOrDefault(entry => entry.Id == e.Id).AuthorId ?? "";
+                var found = Data.ConversationData.Entries.FirstOrDefault(entry => entry.Id == e.Id)
+                    ?? throw new Exception("Entry not found for id " + e.Id);
 
-                throw new Exception("Entry not found for id " + e.Id);
+                list.Add(e.Id, new ChatLineView { D = e.D, Id = e.Id, AuthorId = found.AuthorId ?? "" });
             });
             // Replaces the map wholesale rather than merging, so payloads added by Handle during
             // the load are lost.

@@ -1,5 +1,4 @@
 using Chat.Client;
-using Chat.Client.Messages;
 using Chat.GUI.JS;
 using Chat.Model;
 using Chat.Model.Messages;

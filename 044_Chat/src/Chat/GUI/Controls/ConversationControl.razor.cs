@@ -9,7 +9,6 @@ using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Base;
 using Melnevia.Chat.Client.Base.Abstractions;
 using Melnevia.Chat.Client.Controls;
-using User.Abstraction;
 
 namespace Chat.GUI.Controls;
 
