@@ -46,7 +46,7 @@ public partial class OpenLinkFromQueryControl
 
         GetPublicLinkResponse result = await Transport.Request<GetPublicLinkResponse>(
             new GetPublicLinkRequest { Id = id },
-            ct: null);
+            token: null);
 
         Gpr = result;
     }

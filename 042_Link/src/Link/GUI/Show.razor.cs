@@ -55,7 +55,7 @@ public partial class Show
         if (!Transport.IsConnected)
             await Transport.Connect();
         
-        Result = await Transport.Request<FindInStoreResult>(f, ct: null);
+        Result = await Transport.Request<FindInStoreResult>(f, token: null);
         
         // InvokeAsync re-renders on the component's dispatcher once the awaited result arrives.
         await InvokeAsync(StateHasChanged);
