@@ -13,6 +13,7 @@ public class ProfileApp(ITranslator<T> translator)
 {
 	protected override Task OnInit()
 	{
+		AddAction<GetProfileResponse>(Get);
 		return Task.CompletedTask;
 	}
 

@@ -37,7 +37,7 @@ public class ProfileUserControl : BasePayloadControlFatClient<GetProfileResponse
             builder.AddAttribute(5, "ChildContent", (RenderFragment)(content =>
             {
                 content.AddContent(6, Translator[((BasePayloadWithError) Payload).Code]);
-                content.AddMarkupContent(7, ";\r\n        ");
+                content.AddMarkupContent(7, "\r\n        ");
             }));
             builder.CloseComponent();
         }
