@@ -6,8 +6,6 @@ global using global::Microsoft.AspNetCore.Components.Routing;
 global using global::Microsoft.AspNetCore.Components.Web;
 global using global::Microsoft.JSInterop;
 global using global::Melnevia.Chat.Client.Controls;
-global using global::Melnevia.Chat.Client.Resources;
-global using global::Melnevia.Chat.Client.Base.Extensions;
 global using global::Storage.GUI;
 global using global::System;
 global using global::System.Collections.Generic;
