@@ -7,7 +7,7 @@ public interface IThinClientContext : IContext
     /// </summary>
     IUserStorage ApplicationStorage { get; }
     IUserStorage DeviceStorage { get; }
-    Task<IPayload> RunAction(string applicationName, string actionName, IPayload argument);
+    Task<IPayload> RunAction(string applicationName, string actionName, IPayload? argument = null);
     IAppDataFeed DataFeed { get; }
     ISharedStorageContext SharedStorage { get; }
 }
