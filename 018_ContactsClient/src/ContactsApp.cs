@@ -44,6 +44,7 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
         AddAction<DeviceContactsListResponse>(RefreshDeviceContacts);
         AddAction<ContactListResponse>(RefreshContactsCache);
         AddAction<BasePayload>(ToggleUtility);
+        AddAction<EditContactRequest, EditContactResponse>(SaveContact);
 
         return Task.CompletedTask;
     }
@@ -256,6 +257,23 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
         }
 
         return contactsResponse;
+    }
+
+    /// <summary>
+    /// Puts the edited contact in the device cache in place of the one with its id, so the next
+    /// RefreshContactsCache merges from the edited copy.
+    /// </summary>
+    public async Task<EditContactResponse> SaveContact(IFatClientContext ctx, EditContactRequest request)
+    {
+        var contact = request.Contact;
+        var cached = await GetDeviceStorageContacts(ctx) ?? new ContactsList();
+
+        cached.D.RemoveAll(c => !string.IsNullOrWhiteSpace(contact.Id) && c.Id == contact.Id);
+        cached.D.Add(contact);
+        cached.Touch();
+        await SaveCachedCompleteList(ctx, cached);
+
+        return new EditContactResponse { D = contact };
     }
 
     // Utilities
