@@ -305,7 +305,7 @@ namespace Contacts.GUI.UserControls
             {
                 // The "as" cast yields null when the action returns some other payload type. In
                 // that case the list stays empty.
-                var p =await Context.RunAction("Ixdetia.Client.Plus10App",  "PendingInvitedEmails") as BasePayloadWithError<List<string>>;
+                var p =await Context.RunAction("Ixdetia.Client.Plus10App",  "PendingInvitedEmails") as BasePayload<List<string>>;
 
 
                 if (p is not null)

@@ -6,8 +6,6 @@ using Contacts.Model.Payloads;
 
 using Microsoft.AspNetCore.Components;
 
-using Ixdetia.Model.Payloads;
-
 using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.Base;
 using Melnevia.Chat.Abstraction.Client;
@@ -201,7 +199,7 @@ public class ContactSelectorUserControl : BasePayloadControlFatClient<ContactSel
 
             // The result is used only when it has this exact payload type. Any other result, or a
             // null D, leaves the pending list empty.
-            if (await Context.RunAction("Ixdetia.Client.Plus10App", "PendingInvitedEmails") is BasePayloadWithError<List<string?>> pendingEmailList)
+            if (await Context.RunAction("Ixdetia.Client.Plus10App", "PendingInvitedEmails") is BasePayload<List<string?>> pendingEmailList)
             {
                 invitiationEmails = pendingEmailList!.D ?? new List<string>();
             }
