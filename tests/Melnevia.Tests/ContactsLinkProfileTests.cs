@@ -1,12 +1,19 @@
 using Bunit;
+using Contacts.Client;
+using Contacts.Client.Common;
+using Contacts.GUI;
+using Contacts.Model;
 using Link.Client;
 using Link.GUI;
 using Link.Model;
 using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.AppsDescription;
+using Melnevia.Chat.Abstraction.Base;
 using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Abstraction.Models;
 using Melnevia.Chat.Abstraction.Models.Entities;
+using Melnevia.Chat.Abstraction.Payloads;
+using Melnevia.Chat.Abstraction.Server;
 using Melnevia.Chat.Base;
 using Melnevia.Chat.Base.I18N;
 using Melnevia.Chat.Client.Controls;
@@ -19,9 +26,9 @@ using Profile.Model;
 
 namespace Melnevia.Tests;
 
-public class LinkProfileTests
+public class ContactsLinkProfileTests
 {
-    static LinkProfileTests()
+    static ContactsLinkProfileTests()
     {
         IdFactory.Init();
         TypeResolver.Init();
@@ -104,6 +111,31 @@ public class LinkProfileTests
         Assert.Contains("Ana Kovac", cut.Markup);
     }
 
+    [Fact]
+    public async Task ContactListShowsTheCachedContactsAChatLinkForMembersAndInvitationsPending()
+    {
+        using var ctx = new BunitContext();
+        // ContactsApp, a singleton, takes the dialog service, which MAUI's container allows.
+        ctx.Services.AddSingleton<IDialogService, DialogService>();
+        ctx.Services.AddSingleton<ICultureManager, CultureManager>();
+        ctx.Services.AddSingleton<IApplicationRunner, NoRunner>();
+        ctx.Services.AddContacts<NoPhoneBook>();
+        var cache = new ContactsList { D = [new() { Id = "u1", DisplayName = "Ana" }, new() { DisplayName = "Ivo", Emails = [new("ivo@example.org")] }] };
+        cache.Touch();
+        // Plus10App's answer as the Ixdetia client gives it.
+        var context = new FatContext(new FakeClient(_ => throw new NotSupportedException()), new CacheStorage(cache),
+            action => new BasePayload<List<string>>(["ivo@example.org"]));
+        var app = await App<ContactsApp>(ctx.Services);
+
+        var list = await app.Run("MelneviaMain", context);
+        var control = ctx.Services.GetServices<IControlDefinition>().Single(d => d.Shows(list.GetType()));
+        var cut = ctx.Render<DynamicComponent>(p => p.Add(c => c.Type, control.ControlType)
+            .Add(c => c.Parameters, new Dictionary<string, object> { ["Payload"] = list, ["App"] = app, ["Ctx"] = context }));
+
+        Assert.EndsWith("/chat?talkTo=u1", cut.Find("a").GetAttribute("href"));
+        Assert.Contains("Invitation pending", cut.Markup);
+    }
+
     /// <summary>The far side: answers each request as the server would.</summary>
     private class FakeClient(Func<IPayload, IPayload> server) : IClient
     {
@@ -121,17 +153,33 @@ public class LinkProfileTests
         }
     }
 
-    private class FatContext(IClient client) : IFatClientContext
+    private class FatContext(IClient client, IUserStorage? device = null, Func<string, IPayload>? otherApps = null) : IFatClientContext
     {
         public IClient Client => client;
         public UserReference User => null!;
         public string CurrentCulture => "en-US";
         public IUserStorage ApplicationStorage => null!;
-        public IUserStorage DeviceStorage => null!;
+        public IUserStorage DeviceStorage => device!;
         public IAppDataFeed DataFeed => null!;
         public ISharedStorageContext SharedStorage => null!;
-        public Task<IPayload> RunAction(string applicationName, string actionName, IPayload argument) =>
-            throw new NotSupportedException();
+        public Task<IPayload> RunAction(string applicationName, string actionName, IPayload? argument) =>
+            Task.FromResult(otherApps!(actionName));
+    }
+
+    /// <summary>The device's store, holding the cached contact list.</summary>
+    private class CacheStorage(ContactsList cached) : IUserStorage
+    {
+        public Task<T> Get<T>(string id) where T : class, IUserEntity, new() => Task.FromResult((cached as T)!);
+        public Task<IPayloadWithErrorAndId> Store<T>(T id) where T : class, IUserEntity, new() => throw new NotSupportedException();
+        public Task Remove<T>(string id) where T : class, IUserEntity, new() => throw new NotSupportedException();
+    }
+
+    /// <summary>A device without a phone book.</summary>
+    private class NoPhoneBook : IContactsProvider
+    {
+        public Task<List<Contact>?> GetAllContacts() => Task.FromResult<List<Contact>?>([]);
+        public Task<bool> IsReadingAllowed() => Task.FromResult(false);
+        public Task<bool> Request() => Task.FromResult(false);
     }
 
     /// <summary>The controls inject a runner; these jobs run no other app's action.</summary>
