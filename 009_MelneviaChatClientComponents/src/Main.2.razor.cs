@@ -29,6 +29,7 @@ public class Main : ComponentBase
     [Inject] private UrlHandlerService UrlHandlerService { get; set; } = null!;
     [Inject] private IAutoStart AutoStart { get; set; } = null!;
     [Inject] private PageManager PageManager { get; set; } = null!;
+    [Inject] private IClient Client { get; set; } = null!;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -111,6 +112,9 @@ public class Main : ComponentBase
         if (!firstRender) return;
 
         await AutoStart.SecondInit();
+        // SecondInit signs a stored session in through the app's first scope; this page's own
+        // client tells the page (the menu's signed-in state) from the same session.
+        await Client.Init();
         await InvokeAsync(StateHasChanged);
     }
 }
