@@ -25,6 +25,9 @@ using SDK.Model;
 namespace Melnevia.Tests;
 
 /// <summary>Chat, Plus10, Puzzle and SDK apps through the registrations their parts (or 050) make.</summary>
+// The SDK test points the process-wide XDG_CONFIG_HOME at a temp folder: no other test runs meanwhile.
+[CollectionDefinition(nameof(AppsTests), DisableParallelization = true)]
+[Collection(nameof(AppsTests))]
 public class AppsTests
 {
     static AppsTests()

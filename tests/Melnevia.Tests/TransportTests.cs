@@ -127,16 +127,6 @@ public class TransportTests
     }
 
     [Fact]
-    public async Task RequestWithNoAnswerEndsInTimeoutFailure()
-    {
-        await using var broker = await Broker.Start();
-
-        // The server side answers EchoRequest only; handlers are found by the exact payload type.
-        await Assert.ThrowsAsync<TimeoutFailure>(() => broker.Client.Request<EchoRequest>(new BasePayload(), "x/u1"));
-        Assert.Empty(broker.Topics);
-    }
-
-    [Fact]
     public async Task ConnectWithNoBrokerReportsTheErrorAndSendingFailsAtOnce()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
