@@ -12,8 +12,8 @@ namespace Melnevia.Chat.Applications.Server {
         public static IServiceCollection AddAppsServerApplications(this IServiceCollection services, IConfiguration configuration = null) {
             AddApplicationModels();
 
-            services.AddServerApp<Ixdetia.Server.Plus10App>();
-            services.AddTranslations<Ixdetia.Model.Translations>();
+            services.AddServerApp<global::Ixdetia.Server.Plus10App>();
+            services.AddTranslations<global::Ixdetia.Model.Translations>();
 
             services.AddServerApp<SignIn.Server.SignInApp>();
             services.AddSingleton<Melnevia.Chat.Base.Server.Abstractions.IMelneviaUserService, SignIn.Server.MelneviaUserService>();
@@ -32,6 +32,7 @@ namespace Melnevia.Chat.Applications.Server {
             services.AddServerApp<Contacts.Server.ContactsApp>();
 
             services.AddServerApp<global::Chat.Server.ChatApp>();
+            services.AddServerApp<global::Chat.Server.OrganizationApp>();
 
             services.AddServerApp<PGP.Server.PGPApp>();
 
