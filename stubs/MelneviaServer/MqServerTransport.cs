@@ -10,9 +10,15 @@ using Microsoft.Extensions.Options;
 
 namespace MelneviaServer;
 
-public class MqServerTransport(IOptions<ClientConfig> cfg, ILogger<BaseMqTransport> logger)
-    : BaseMqTransport(cfg, logger), IServerTransport
+public class MqServerTransport : BaseMqTransport, IServerTransport
 {
+    private readonly ILogger<BaseMqTransport> _logger;
+
+    public MqServerTransport(IOptions<ClientConfig> cfg, ILogger<BaseMqTransport> logger) : base(cfg, logger)
+    {
+        _logger = logger;
+    }
+
     /// <summary>
     /// The sender's connection id: the second segment of every client topic.
     /// </summary>
@@ -34,7 +40,7 @@ public class MqServerTransport(IOptions<ClientConfig> cfg, ILogger<BaseMqTranspo
 
     public override Task Log(IPayload log)
     {
-        logger.LogInformation("{Log}", log);
+        _logger.LogInformation("{Log}", log);
         return Task.CompletedTask;
     }
 }
