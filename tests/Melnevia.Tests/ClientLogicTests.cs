@@ -80,7 +80,7 @@ public class ClientLogicTests
     /// The client's services as 033 AddMelneviaMobileClient and 005 MauiProgram register them, with
     /// the transport pointed at port on this machine.
     /// </summary>
-    private static IServiceScope Client(MemoryDeviceStorage storage, int port = 1)
+    internal static IServiceScope Client(MemoryDeviceStorage storage, int port = 1)
     {
         var services = new ServiceCollection();
         services.AddSingleton(typeof(ILogger<>), typeof(NullLogger<>));
