@@ -61,4 +61,5 @@ public interface IApplicationInstaller
     Dictionary<string, IApp> Install(List<IApp> initializedAps);
     Task InitApps(Dictionary<string, IApp> apps);
     Task InitiApplication(string id, IApp application);
+    event ApplicationInstalledEventHandler? ApplicationInstalled;
 }

@@ -74,7 +74,7 @@ public class BasePayloadControlGeneric<T, TApp, TContext> : BasePayloadControl<T
         => await DialogService.Handle(async () => await Application.Run(actionName, Context, data));
 
 
-    public async Task<TArgs> RunAction<TArgs>(string actionName, IPayload data)
+    public async Task<TArgs> RunAction<TArgs>(string actionName, IPayload? data = null)
         where TArgs : IPayload
         => (TArgs)await RunAction(actionName, data);
 
