@@ -39,7 +39,7 @@ public class WorkflowApp : BaseThinClientApp
     private async Task Show(IThinClientContext context, BasePayload response)
     {
         dialogService.OpenApplication(Id);
-        await _windowAppManager.MainFrame?.Show(response);
+        await (_windowAppManager.MainFrame?.Show(response) ?? Task.CompletedTask);
     }
 
     /// <summary>
