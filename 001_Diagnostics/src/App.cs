@@ -36,6 +36,7 @@ public class App : BaseFatClientApp
 
     private Task<PayloadBase64File> Resize(IFatClientContext arg1, PngResizeRequest arg2)
     {
+#if WINDOWS
         var i = arg2.Image;
 
         using MemoryStream ms = new(Convert.FromBase64String(i.D));
@@ -47,6 +48,10 @@ public class App : BaseFatClientApp
 
         outputClone.Save(outms, System.Drawing.Imaging.ImageFormat.Png);
         return Task.FromResult(new PayloadBase64File { D = Convert.ToBase64String(outms.ToArray()) });
+#else
+        // System.Drawing (GDI+) runs on Windows only.
+        throw new PlatformNotSupportedException("Resize needs System.Drawing, which runs on Windows only.");
+#endif
     }
 
     public async Task<BasePayload> AppleScreenShots(IFatClientContext arg)
