@@ -10,7 +10,6 @@ using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Abstraction.Extensions;
 using Melnevia.Chat.Abstraction.Payloads;
 using Melnevia.Chat.Base;
-using Melnevia.Chat.Base.ChatCatalog;
 
 namespace Installer.Client;
 
