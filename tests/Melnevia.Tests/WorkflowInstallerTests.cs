@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Text.Json;
 using Bunit;
 using Diagnostics;
@@ -145,8 +144,6 @@ public class WorkflowInstallerTests
         using var ctx = new BunitContext();
         ctx.Services.AddFallbackServiceProvider(services);
         var frame = Substitute.For<IFrame>();
-        // The installer's texts are kept for en-US and pl-PL only.
-        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
         var context = await runner.GetContext<InstallerApp>();
         var form = ctx.Render<InstallFromGithubControl>(p => p
             .Add(c => c.Payload, new InstallFromGithubRequest())
@@ -159,7 +156,7 @@ public class WorkflowInstallerTests
 
         var result = Assert.IsType<InstallationResult>(frame.ReceivedCalls().Single().GetArguments()[0]);
         Assert.Equal("INVALID_REPO", result.Code);
-        Assert.Contains("Installation failed", ctx.Render<InstallationResultControl>(p => p
-            .Add(c => c.Payload, result).Add(c => c.App, form.Instance.App)).Markup);
+        var shown = ctx.Render<InstallationResultControl>(p => p.Add(c => c.Payload, result).Add(c => c.App, form.Instance.App));
+        Assert.Contains("INVALID_REPO", shown.Find("div.alert-danger").TextContent);
     }
 }
