@@ -19,12 +19,9 @@ public class WindowHandler: Diagnostics.IWindowHandler
     public async Task<string?> ScreenShotBase64()
     {
         // Returns null on platforms where capture is not supported.
+        // Plain .NET, with no screen to capture, is one of them.
 #if ANDROID || IOS || MACCATALYST || WINDOWS
         if (Microsoft.Maui.Media.Screenshot.Default.IsCaptureSupported)
-#else
-        // Plain .NET has no screen to capture.
-        if (false)
-#endif
         {
             // The app's stream is copied into a fresh buffer so ToArray holds exactly the captured
             // bytes.
@@ -40,6 +37,7 @@ public class WindowHandler: Diagnostics.IWindowHandler
             string base64Image = Convert.ToBase64String(ms.ToArray());
             return base64Image;
         }
+#endif
         return null;
     }
 
