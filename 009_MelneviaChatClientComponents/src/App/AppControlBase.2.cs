@@ -3,7 +3,6 @@ using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.AppsDescription;
 using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Client.Controls;
-using Melnevia.Chat.Contacts.Client;
 
 namespace Melnevia.Chat.Client.Components.App
 {

@@ -5,7 +5,6 @@ using Melnevia.Chat.Client.Base;
 using Melnevia.Chat.Client.Components.Apps.Settings;
 using Melnevia.Chat.Client.Components.Apps.Share;
 using Melnevia.Chat.Messaging;
-using TransC = Melnevia.Chat.Client.Components.Apps.Settings.Translations;
 
 namespace Melnevia.Chat.Client.Components.Apps;
 
@@ -26,8 +25,6 @@ public static class IoC
 
         services.AddApplication<ShareApp>();
         services.AddApplication<AppManager.Client.AppManagerApp>();
-        // Settings translations are registered under the TransC alias.
         services.AddTranslations<TransC>();
-        services.AddTranslations<Translations>();
     }
 }

@@ -2,7 +2,6 @@ using Microsoft.Extensions.Logging;
 using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Client.Logic;
-using Melnevia.Chat.Base.Messages.SignIn;
 using Workflow.Client;
 
 namespace Melnevia.Chat.Client.Components.Logic;

@@ -2,13 +2,10 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.Client;
-using Melnevia.Chat.Abstraction.Logger;
 using Melnevia.Chat.Abstraction.Models;
 using Melnevia.Chat.Abstraction.Payloads;
-using Melnevia.Chat.Client.Components.Apps.Messages;
 using Melnevia.Chat.Client.Components.Apps.Session;
 using Melnevia.Chat.Client.Logic;
-using Melnevia.Chat.Client.Settings;
 using System.Timers;
 
 namespace Melnevia.Chat.Client.Components.GUI.Buttons
