@@ -55,6 +55,7 @@ public interface IStorageDefintion
 
 public interface IApplicationInstaller
 {
+    event ApplicationInstalledEventHandler ApplicationInstalled;
     /// <summary>
     /// Takes already initialized apps and returns them keyed by string.
     /// </summary>

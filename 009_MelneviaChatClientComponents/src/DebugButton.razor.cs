@@ -23,7 +23,7 @@ public partial class DebugButton
         VisibleDebug = false;
         await InvokeAsync(StateHasChanged);
 
-        await ApplicationRunner.RunAction<App>(nameof(App.AppleScreenShots));
+        await ApplicationRunner.RunAction<global::Diagnostics.App>(nameof(global::Diagnostics.App.AppleScreenShots));
 
         VisibleDebug = true;
         await InvokeAsync(StateHasChanged);

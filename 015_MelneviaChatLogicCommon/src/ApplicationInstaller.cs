@@ -11,6 +11,8 @@ public class ApplicationInstaller : IApplicationInstaller
     private readonly IControlService _controlService;
     private readonly IPlatformServices _platformServices;
 
+    public event ApplicationInstalledEventHandler? ApplicationInstalled;
+
     public ApplicationInstaller(ILogger<ApplicationInstaller> logger, IControlService controlService, IPlatformServices platformServices)
     {
         _logger = logger;
@@ -39,6 +41,7 @@ public class ApplicationInstaller : IApplicationInstaller
         {
             await application.Init(id, _platformServices);
             _controlService.RegisterControls(application);
+            ApplicationInstalled?.Invoke(this, application);
         }
         catch (Exception e)
         {

@@ -5,13 +5,18 @@ namespace Melnevia.Chat.Abstraction.Client
 {
     public interface IApplicationRunner
     {
-        Task<IPayload> RunAction(ApplicationActionDescription a, IPayload data);
+        Task<IPayload> RunAction(ApplicationActionDescription a, IPayload data = null);
         /// <summary>
         /// Resolves the app from the type TAap rather than by name.
         /// </summary>
-        Task<IPayload> RunAction<TAap>(string actionName, IPayload data) where TAap : IApp;
+        Task<IPayload> RunAction<TAap>(string actionName, IPayload data = null) where TAap : IApp;
 
         Task<IPayload> RunAction(string applicationName, string actionName, IPayload argument);
+        /// <summary>
+        /// Run from a chat's view; no context carries the chat yet, so it runs as the overload above.
+        /// </summary>
+        Task<IPayload> RunAction(string applicationName, string actionName, IPayload argument, string? chatId)
+            => RunAction(applicationName, actionName, argument);
         /// <summary>
         /// Typed overload where TResult must be a class implementing IPayload.
         /// </summary>

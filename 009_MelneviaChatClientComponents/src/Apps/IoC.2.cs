@@ -9,7 +9,7 @@ using Melnevia.Chat.Messaging;
 namespace Melnevia.Chat.Client.Components.Apps;
 
 /// <summary>
-/// Registers the settings and share apps, their response controls and both translation sets; each
+/// Registers the settings and share apps, their response controls and the TransC texts; each
 /// control is tied to SettingsApp as its owning app.
 /// </summary>
 public static class IoC 

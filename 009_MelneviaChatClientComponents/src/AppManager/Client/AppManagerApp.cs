@@ -13,7 +13,7 @@ namespace AppManager.Client
     /// </summary>
     public class AppManagerApp : BaseFatClientApp
     {
-        public AppManagerApp() : base(new StaticTranslator(I18N.set))
+        public AppManagerApp() : base(new StaticTranslator(AppManager.Model.I18N.set))
         {
         }
 

@@ -8,7 +8,6 @@ using Melnevia.Chat.Base.I18N;
 using Melnevia.Chat.Client.Base.Abstractions;
 using Melnevia.Chat.Client.Components.Apps.Session;
 using Melnevia.Chat.Client.Logic;
-using TransC = Melnevia.Chat.Client.Components.Apps.Settings.SettingsApp;
 
 namespace Melnevia.Chat.Client.Components.Apps.Settings
 {

@@ -22,7 +22,7 @@ namespace Melnevia.Chat.Client.Components.Apps.Settings;
 /// Serves settings, identity, diagnostics, sign-out, and key restore or regeneration as actions.
 /// Key features work only when the optional crypt is a PgpCryptService.
 /// </summary>
-public class SettingsApp : BaseThinClientApp
+public class SettingsApp : BaseThinClientApp, ISettingsApp
 {
     private readonly SettingsService settingsService;
     private readonly ITranslator<TransC> translations;
@@ -242,7 +242,7 @@ public class SettingsApp : BaseThinClientApp
         });
     }
 
-    private Task<ImportKeyRequest> ShowImportKey(IThinClientContext context, GetSettingsResponse a)
+    public Task<ImportKeyRequest> ShowImportKey(IThinClientContext context, GetSettingsResponse a)
     {
         // Returns an empty request for the UI to fill with a phrase.
         return Task.FromResult<ImportKeyRequest>(new ImportKeyRequest());
