@@ -55,11 +55,11 @@ public interface IStorageDefintion
 
 public interface IApplicationInstaller
 {
-    event ApplicationInstalledEventHandler ApplicationInstalled;
     /// <summary>
     /// Takes already initialized apps and returns them keyed by string.
     /// </summary>
     Dictionary<string, IApp> Install(List<IApp> initializedAps);
     Task InitApps(Dictionary<string, IApp> apps);
     Task InitiApplication(string id, IApp application);
+    event ApplicationInstalledEventHandler? ApplicationInstalled;
 }

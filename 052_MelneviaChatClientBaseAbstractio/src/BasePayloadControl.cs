@@ -70,11 +70,11 @@ public class BasePayloadControlGeneric<T, TApp, TContext> : BasePayloadControl<T
     /// <summary>
     /// Runs the action through the dialog service so its handling applies to the call.
     /// </summary>
-    public async Task<IPayload> RunAction(string actionName, IPayload data = null)
+    public async Task<IPayload> RunAction(string actionName, IPayload data)
         => await DialogService.Handle(async () => await Application.Run(actionName, Context, data));
 
 
-    public async Task<TArgs> RunAction<TArgs>(string actionName, IPayload data = null)
+    public async Task<TArgs> RunAction<TArgs>(string actionName, IPayload? data = null)
         where TArgs : IPayload
         => (TArgs)await RunAction(actionName, data);
 
@@ -99,7 +99,7 @@ public class BasePayloadControlFatClient<T, TApp> : BasePayloadControlGeneric<T,
     /// Runs an action of another application by name through the injected runner, still wrapped by
     /// the dialog service.
     /// </summary>
-    public async Task<TResult> RunAction<TResult>(string applicationName, string actionName, IPayload data = null)
+    public async Task<TResult> RunAction<TResult>(string applicationName, string actionName, IPayload? data = null)
         where TResult : class, IPayload
     {
         TResult result = await DialogService.Handle<TResult>(async () =>
