@@ -49,7 +49,7 @@ public static class IoC
 			Base.IoC.AddFatControl<Plus10MainWindow, Plus10App>(services);
 			Base.IoC.AddFatControl<Plus10InvitationControl, Plus10App>(services);
 
-			TranslationsIoC.AddTranslations<Ixdetia.Model.Translations>(services);
+			TranslationsIoC.AddTranslations<global::Ixdetia.Model.Translations>(services);
 
 		}
 		#endregion
