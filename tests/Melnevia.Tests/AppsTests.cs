@@ -179,6 +179,8 @@ public class AppsTests
             var frame = Substitute.For<IFrame>();
             var cut = ctx.Render(Shown(ctx.Services.GetServices<IControlDefinition>(), list, app, context, frame));
             cut.Find("li button").Click();
+            // The click's handler reads the project's files before it shows the package.
+            cut.WaitForAssertion(() => Assert.Single(frame.ReceivedCalls()));
 
             var package = (JSApplicationPackage)frame.ReceivedCalls().Single().GetArguments()[0]!;
             Assert.Equal(project.Name, package.Name);
