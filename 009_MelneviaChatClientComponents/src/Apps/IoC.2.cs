@@ -5,12 +5,11 @@ using Melnevia.Chat.Client.Base;
 using Melnevia.Chat.Client.Components.Apps.Settings;
 using Melnevia.Chat.Client.Components.Apps.Share;
 using Melnevia.Chat.Messaging;
-using TransC = Melnevia.Chat.Client.Components.Apps.Settings.Translations;
 
 namespace Melnevia.Chat.Client.Components.Apps;
 
 /// <summary>
-/// Registers the settings and share apps, their response controls and both translation sets; each
+/// Registers the settings and share apps, their response controls and the TransC texts; each
 /// control is tied to SettingsApp as its owning app.
 /// </summary>
 public static class IoC 
@@ -26,8 +25,6 @@ public static class IoC
 
         services.AddApplication<ShareApp>();
         services.AddApplication<AppManager.Client.AppManagerApp>();
-        // Settings translations are registered under the TransC alias.
         services.AddTranslations<TransC>();
-        services.AddTranslations<Translations>();
     }
 }
