@@ -1,0 +1,90 @@
+using System.Reflection;
+using Melnevia.Chat.Abstraction.Client;
+using Melnevia.Chat.Abstraction.Payloads;
+using Melnevia.Chat.Client;
+using Melnevia.Chat.Client.Components;
+using Melnevia.Chat.Client.Logic;
+using Melnevia.Chat.Client.Shared;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.WebView.Maui;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Hosting;
+
+namespace Melnevia.Tests;
+
+/// <summary>
+/// The client program as the Linux head starts it: MauiProgram.CreateMauiApp, its preInit pointing
+/// MainHelpers at a loopback broker that isn't started (nothing connects while the client starts).
+/// The app's data folder (XDG_DATA_HOME on Linux) is a new one for each test.
+/// </summary>
+public class ClientStartTests : IDisposable
+{
+    private readonly DirectoryInfo _data = Directory.CreateTempSubdirectory();
+    private readonly string? _previous = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+
+    public ClientStartTests() => Environment.SetEnvironmentVariable("XDG_DATA_HOME", _data.FullName);
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previous);
+        _data.Delete(true);
+    }
+
+    private static MauiApp StartClient() => MauiProgram.CreateMauiApp(preInit: () =>
+    {
+        MainHelpers.Url = "127.0.0.1";
+        MainHelpers.Port = 1;
+        MainHelpers.UseWebSocket = false;
+        return Task.CompletedTask;
+    });
+
+    [Fact]
+    public async Task TheClientStartsWithItsAppsAndTheServicesItsScreensInject()
+    {
+        var app = StartClient();
+
+        // The autostart installed the apps, the phone book's Contacts and the desktop's Diagnostics too.
+        var apps = app.Services.GetRequiredService<IApplicationManager>().GetApplications().Select(a => a.Value.Name).ToList();
+        Assert.Contains("Contacts.Client.ContactsApp", apps);
+        Assert.Contains("Diagnostics.App", apps);
+
+        // Every service that a component of the client's assemblies injects resolves in a page's scope.
+        var assemblies = new List<Assembly> { typeof(MauiProgram).Assembly };
+        for (var i = 0; i < assemblies.Count; i++)
+        {
+            assemblies.AddRange(assemblies[i].GetReferencedAssemblies()
+                .Where(a => !a.Name!.StartsWith("System") && !a.Name.StartsWith("Microsoft") && assemblies.All(x => x.GetName().Name != a.Name))
+                .Select(Assembly.Load));
+        }
+        var injected = assemblies.SelectMany(a => a.GetTypes())
+            .Where(t => typeof(IComponent).IsAssignableFrom(t) && !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            .Where(p => p.IsDefined(typeof(InjectAttribute)))
+            .Select(p => p.PropertyType).Distinct().ToList();
+        await using var scope = app.Services.CreateAsyncScope();
+        Assert.Contains(typeof(IClient), injected);
+        Assert.Empty(injected.Where(t => scope.ServiceProvider.GetService(t) == null).ToList());
+
+        // The window the app opens shows the components' device root in a BlazorWebView.
+        var window = (Window)app.Services.GetRequiredService<IApplication>().CreateWindow(new ActivationState(new MauiContext(app.Services)));
+        var webView = Assert.IsType<BlazorWebView>(Assert.IsType<MainPage>(window.Page).Content);
+        Assert.Equal("wwwroot/index.html", webView.HostPage);
+        Assert.Equal(typeof(DeviceMain), Assert.Single(webView.RootComponents).ComponentType);
+    }
+
+    [Fact]
+    public async Task TheSessionSurvivesARestartInTheAppDataFolder()
+    {
+        await StartClient().Services.GetRequiredService<ISessionService>().SetSession(new VerifyTokenResponse
+        {
+            LoggedUserId = "tester", AuthToken = "token/tester", Expires = DateTimeOffset.Now.AddDays(1)
+        });
+
+        var session = await StartClient().Services.GetRequiredService<ISessionService>().LoadSession();
+
+        Assert.Equal("token/tester", session?.Token);
+        Assert.True(File.Exists(Path.Combine(_data.FullName, "Melnevia.Chat.Client", "melnevia-session")));
+    }
+}
