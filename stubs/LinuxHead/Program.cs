@@ -5,12 +5,15 @@
 // phone-book stand-in. preInit points MainHelpers at that broker before MauiProgram.CreateMauiApp
 // registers anything; then the app creates its window, whose page holds the BlazorWebView, and the
 // BlazorWebView stand-in serves it for a browser. The command-line arguments are the app's own, as
-// on a desktop: MauiProgram hands them to ConfigureAutostart (e.g. "workflow flow.json").
+// on a desktop: MauiProgram hands them to ConfigureAutostart (e.g. "workflow flow.json"). Without a
+// locale on this machine the app runs in its default culture (en-US), as a device has a user culture.
 using Melnevia.Chat.Client;
 using Melnevia.Chat.Client.Logic;
 using Melnevia.Chat.Client.Shared;
 using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Extensions.Configuration;
+using Melnevia.Chat.Base.I18N;
+using System.Globalization;
 
 var settings = new ConfigurationBuilder()
     .AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json"), optional: true)
@@ -24,6 +27,10 @@ var app = MauiProgram.CreateMauiApp(preInit: () =>
     MainHelpers.UseWebSocket = settings.GetValue("Broker:UseWebSocket", MainHelpers.UseWebSocket);
     if (settings["Contacts:File"] is { } contacts)
         ContactsProvider.File = Path.Combine(AppContext.BaseDirectory, contacts);
+    // A device always has a user culture; a machine without a locale (the invariant culture) gets
+    // the app's default one, as CultureManager sets it up.
+    if (CultureInfo.CurrentCulture.Name == CultureInfo.InvariantCulture.Name)
+        new CultureManager().SetupCulture();
     return Task.CompletedTask;
 });
 
