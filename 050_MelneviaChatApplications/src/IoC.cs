@@ -10,6 +10,8 @@ using Ixdetia.GUI;
 using Profile.Client;
 using Profile.GUI;
 using Puzzle.Client;
+using SDK.GUI;
+using Melnevia.Chat.JSApplication.Controls;
 using Melnevia.Chat.Base;
 using Melnevia.Chat.Base.I18N;
 using Storage.Client;
@@ -115,6 +117,13 @@ public static class IoC
 		#region Puzzle
 		{
 			services.AddPuzzle();
+		}
+		#endregion
+
+		#region SDK
+		{
+			services.AddSDKWithGUI();
+			services.AddJSApplicationWithGui();
 		}
 		#endregion
 
