@@ -13,7 +13,7 @@ public class PGPApp(IMelneviaUserService userService)
 	protected override Task ServerOnInit()
 	{
 		AddAction<UserCryptoProfileRequest, UserCryptoProfileResponse>(AddContact);
-		AddAction<UserCryptoProfileRequest, UserCryptoProfileResponse>(RecreateUserProfile);
+		AddAction<RecreateUserCryptoProfileRequest, UserCryptoProfileResponse>(RecreateUserProfile);
 		AddAction<UserPublicKeyRequest, UserPublicKeyResponse>(GetUserPublicKey);
 		return Task.CompletedTask;
 	}
@@ -57,7 +57,7 @@ public class PGPApp(IMelneviaUserService userService)
 	}
 
 	private async Task<UserCryptoProfileResponse> RecreateUserProfile(IMelneviaServerContext context,
-		UserCryptoProfileRequest request)
+		RecreateUserCryptoProfileRequest request)
 	{
 		if (context.IsNotAuthenticated())
 		{

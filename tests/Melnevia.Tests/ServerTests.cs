@@ -8,6 +8,7 @@ using Melnevia.Chat.Abstraction.Payloads;
 using Melnevia.Chat.Client.Logic;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using PGP.Model;
 using Profile.Model;
 
 namespace Melnevia.Tests;
@@ -52,6 +53,47 @@ public class ServerTests
         // A token the server never gave a session to, though it names the same user.
         await session.SetSession(new VerifyTokenResponse { LoggedUserId = "u1", AuthToken = "forged/u1", Expires = verified.Expires });
         await Assert.ThrowsAsync<TimeoutFailure>(() => client.Request<GetProfileResponse>(new GetProfileRequest()));
+
+        await scope.ServiceProvider.GetRequiredService<IClientTransport>().Disconnect();
+        await host.StopAsync();
+        Directory.Delete(outbox, true);
+    }
+
+    /// <summary>
+    /// A signed-in user publishes a public key through the client PGP app, which the server sets
+    /// once; recreating the keys replaces it, and only the replacing handler answers.
+    /// </summary>
+    [Fact]
+    public async Task PublishedKeyIsSetOnceAndReplacedOnlyByRecreation()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        var outbox = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        using var host = MelneviaServer.Program.CreateHost($"--Server:Port={port}", $"--Server:Outbox={outbox}",
+            "--Server:Users:0:Id=u2", "--Server:Users:0:Email=bo@mail.example", "--Server:Users:0:Name=Bo");
+        await host.StartAsync();
+        using var scope = ClientLogicTests.Client(new MemoryDeviceStorage(), port);
+        var client = scope.ServiceProvider.GetRequiredService<IClient>();
+        await scope.ServiceProvider.GetRequiredService<ISessionService>().LoadSession();
+        await client.Request<SignInResponse>(new SignInRequest { Email = "bo@mail.example" });
+        var code = Regex.Match(await File.ReadAllTextAsync(Directory.GetFiles(outbox).Single()), @">(\d{9})<").Groups[1].Value;
+        await client.Request<VerifyTokenResponse>(new VerifyToken { Email = "bo@mail.example", Code = code });
+        await scope.ServiceProvider.GetRequiredService<IApplicationManager>().Init();
+        var runner = scope.ServiceProvider.GetRequiredService<IApplicationRunner>();
+        async Task<string?> ServerKey() =>
+            ((UserPublicKeyResponse)await runner.RunAction("PGP.Client.PGPApp", "GetUserPublicKey", new UserPublicKeyRequest())).PublicKey;
+
+        var first = (UserCryptoProfileResponse)await runner.RunAction("PGP.Client.PGPApp", "UpdateUserProfile", new UserCryptoProfileRequest { PublicKey = "key-1" });
+        var again = (UserCryptoProfileResponse)await runner.RunAction("PGP.Client.PGPApp", "UpdateUserProfile", new UserCryptoProfileRequest { PublicKey = "key-2" });
+        Assert.False(first.IsError());
+        Assert.Equal("cannotOverridePublicKey", again.Code);
+        Assert.Equal("key-1", await ServerKey());
+
+        var recreated = (UserCryptoProfileResponse)await runner.RunAction("PGP.Client.PGPApp", "RecreateUserProfile", new UserCryptoProfileRequest { PublicKey = "key-3" });
+        Assert.False(recreated.IsError());
+        Assert.Equal("key-3", await ServerKey());
 
         await scope.ServiceProvider.GetRequiredService<IClientTransport>().Disconnect();
         await host.StopAsync();

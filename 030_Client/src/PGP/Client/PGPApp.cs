@@ -27,8 +27,7 @@ namespace PGP.Client
     protected override Task OnInit()
     {
       AddAction<UserCryptoProfileRequest, UserCryptoProfileResponse>(UpdateUserProfile);
-      // Shares request and response types with the update action; the two handler bodies are
-      // identical.
+      // Takes the update action's request; it is sent to the server as a replacement of the key.
       AddAction<UserCryptoProfileRequest, UserCryptoProfileResponse>(RecreateUserProfile);
       AddAction<UserPublicKeyRequest, UserPublicKeyResponse>(GetUserPublicKey);
 
@@ -57,7 +56,7 @@ namespace PGP.Client
       UserCryptoProfileRequest request
     )
     {
-      return await context.Client.Request<UserCryptoProfileResponse>(request);
+      return await context.Client.Request<UserCryptoProfileResponse>(new RecreateUserCryptoProfileRequest { PublicKey = request.PublicKey });
     }
 
     public async Task<UserCryptoProfileResponse> UpdateUserProfile(
