@@ -23,14 +23,8 @@ public class ServerTests
     [Fact]
     public async Task SeededUserSignsInWithTheMailedCodeAndOnlyItsSessionReadsItsProfile()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        var outbox = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        using var host = MelneviaServer.Program.CreateHost($"--Server:Port={port}", $"--Server:Outbox={outbox}",
-            "--Server:Users:0:Id=u1", "--Server:Users:0:Email=Ann@Mail.Example", "--Server:Users:0:Name=Ann");
-        await host.StartAsync();
+        var (host, port, outbox) = await StartServer("u1", "Ann@Mail.Example", "Ann");
+        using var _ = host;
         using var scope = ClientLogicTests.Client(new MemoryDeviceStorage(), port);
         var client = scope.ServiceProvider.GetRequiredService<IClient>();
         var session = scope.ServiceProvider.GetRequiredService<ISessionService>();
@@ -66,14 +60,8 @@ public class ServerTests
     [Fact]
     public async Task PublishedKeyIsSetOnceAndReplacedOnlyByRecreation()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        var outbox = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        using var host = MelneviaServer.Program.CreateHost($"--Server:Port={port}", $"--Server:Outbox={outbox}",
-            "--Server:Users:0:Id=u2", "--Server:Users:0:Email=bo@mail.example", "--Server:Users:0:Name=Bo");
-        await host.StartAsync();
+        var (host, port, outbox) = await StartServer("u2", "bo@mail.example", "Bo");
+        using var _ = host;
         using var scope = ClientLogicTests.Client(new MemoryDeviceStorage(), port);
         var client = scope.ServiceProvider.GetRequiredService<IClient>();
         await scope.ServiceProvider.GetRequiredService<ISessionService>().LoadSession();
@@ -98,5 +86,22 @@ public class ServerTests
         await scope.ServiceProvider.GetRequiredService<IClientTransport>().Disconnect();
         await host.StopAsync();
         Directory.Delete(outbox, true);
+    }
+
+    /// <summary>
+    /// The server stand-in's host and broker on a free loopback port, with one user seeded and the
+    /// mails written to a new folder.
+    /// </summary>
+    private static async Task<(IHost Host, int Port, string Outbox)> StartServer(string id, string email, string name)
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        var outbox = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        var host = MelneviaServer.Program.CreateHost($"--Server:Port={port}", $"--Server:Outbox={outbox}",
+            $"--Server:Users:0:Id={id}", $"--Server:Users:0:Email={email}", $"--Server:Users:0:Name={name}");
+        await host.StartAsync();
+        return (host, port, outbox);
     }
 }
