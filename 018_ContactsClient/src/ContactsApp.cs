@@ -243,18 +243,11 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
         }
 
         // The address book is read from the fixed key "address-book", and its Persons become the
-        // contact list.
-        var addressBook = await ctx.ApplicationStorage.Get<AddressBook>("address-book");
+        // contact list. A user with none yet has an empty one, as the server reads it.
+        var addressBook = await ctx.ApplicationStorage.Get<AddressBook>("address-book") ?? new AddressBook();
 
         var contactsResponse = new GetContactsResponse();
-        if (addressBook != null)
-        {
-            contactsResponse.ContactsList = addressBook.Persons;
-        }
-        else
-        {
-            contactsResponse.WithError(Translator, contactsResponse, "failedToGetContacts");
-        }
+        contactsResponse.ContactsList = addressBook.Persons;
 
         return contactsResponse;
     }

@@ -1,6 +1,7 @@
 using Bunit;
 using Contacts.Client;
 using Contacts.Client.Common;
+using Contacts.Client.Payloads;
 using Contacts.GUI;
 using Contacts.Model;
 using Link.Client;
@@ -10,6 +11,7 @@ using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.AppsDescription;
 using Melnevia.Chat.Abstraction.Base;
 using Melnevia.Chat.Abstraction.Client;
+using Melnevia.Chat.Abstraction.Extensions;
 using Melnevia.Chat.Abstraction.Models;
 using Melnevia.Chat.Abstraction.Models.Entities;
 using Melnevia.Chat.Abstraction.Payloads;
@@ -136,6 +138,23 @@ public class ContactsLinkProfileTests
         Assert.Contains("Invitation pending", cut.Markup);
     }
 
+    [Fact]
+    public async Task RefreshingContactsOfASignedInUserWithNoAddressBookYetListsThePhoneBook()
+    {
+        using var ctx = new BunitContext();
+        ctx.Services.AddSingleton<IDialogService, DialogService>();
+        ctx.Services.AddSingleton<ICultureManager, CultureManager>();
+        ctx.Services.AddContacts<OnePhoneContact>();
+        var app = await App<ContactsApp>(ctx.Services);
+        // The server has no address book for a user nobody has added a contact for yet.
+        var context = new FatContext(new FakeClient(_ => throw new NotSupportedException()), new MemoryStorage(), app: new MemoryStorage());
+
+        var refreshed = (ContactListResponse)await app.Run("RefreshContactsCache", context);
+
+        Assert.Equal(["Eva"], refreshed.All().D.Select(c => c.DisplayName));
+        Assert.False(refreshed.IsError());
+    }
+
     /// <summary>The far side: answers each request as the server would.</summary>
     private class FakeClient(Func<IPayload, IPayload> server) : IClient
     {
@@ -153,12 +172,12 @@ public class ContactsLinkProfileTests
         }
     }
 
-    private class FatContext(IClient client, IUserStorage? device = null, Func<string, IPayload>? otherApps = null) : IFatClientContext
+    private class FatContext(IClient client, IUserStorage? device = null, Func<string, IPayload>? otherApps = null, IUserStorage? app = null) : IFatClientContext
     {
         public IClient Client => client;
         public UserReference User => null!;
         public string CurrentCulture => "en-US";
-        public IUserStorage ApplicationStorage => null!;
+        public IUserStorage ApplicationStorage => app!;
         public IUserStorage DeviceStorage => device!;
         public IAppDataFeed DataFeed => null!;
         public ISharedStorageContext SharedStorage => null!;
@@ -172,6 +191,27 @@ public class ContactsLinkProfileTests
         public Task<T> Get<T>(string id) where T : class, IUserEntity, new() => Task.FromResult((cached as T)!);
         public Task<IPayloadWithErrorAndId> Store<T>(T id) where T : class, IUserEntity, new() => throw new NotSupportedException();
         public Task Remove<T>(string id) where T : class, IUserEntity, new() => throw new NotSupportedException();
+    }
+
+    /// <summary>A store of entities by id, empty at first.</summary>
+    private class MemoryStorage : IUserStorage
+    {
+        private readonly Dictionary<string, IUserEntity> _items = [];
+        public Task<T> Get<T>(string id) where T : class, IUserEntity, new() => Task.FromResult((_items.GetValueOrDefault(id) as T)!);
+        public Task<IPayloadWithErrorAndId> Store<T>(T item) where T : class, IUserEntity, new()
+        {
+            _items[item.Id!] = item;
+            return Task.FromResult<IPayloadWithErrorAndId>(null!);
+        }
+        public Task Remove<T>(string id) where T : class, IUserEntity, new() => throw new NotSupportedException();
+    }
+
+    /// <summary>A phone book that lets the app read its one contact.</summary>
+    private class OnePhoneContact : IContactsProvider
+    {
+        public Task<List<Contact>?> GetAllContacts() => Task.FromResult<List<Contact>?>([new() { DisplayName = "Eva" }]);
+        public Task<bool> IsReadingAllowed() => Task.FromResult(true);
+        public Task<bool> Request() => Task.FromResult(true);
     }
 
     /// <summary>A device without a phone book.</summary>
