@@ -30,6 +30,20 @@ public class EchoApp : BaseApp<IContext>
         Task.FromResult(new EchoRequest { Text = request.Text + "!" });
 }
 
+public class FailingApp() : BaseApp<IContext>(new StaticTranslator(new TranslationSet
+{
+    Translations = { [""] = new Translation { Entries = { ["boom"] = "It broke" } } }
+}))
+{
+    protected override Task OnInit()
+    {
+        AddAction<EchoRequest, EchoRequest>(Fail);
+        return Task.CompletedTask;
+    }
+
+    private Task<EchoRequest> Fail(IContext context, EchoRequest request) => throw new Exception(request.Text);
+}
+
 public class CoreTests
 {
     static CoreTests()
@@ -55,6 +69,19 @@ public class CoreTests
         await Assert.ThrowsAsync<InvalidOperationException>(() => app.Run("Tests.Echo2", null!));
         // A part of a name that is not a whole dotted segment does not match.
         await Assert.ThrowsAsync<InvalidOperationException>(() => app.Run("cho", null!));
+    }
+
+    [Fact]
+    public async Task AFailingActionPassesOnItsMessageTranslatedWhereTheAppHasATextForIt()
+    {
+        var app = new FailingApp();
+        await app.Init("fail", null!);
+
+        var translated = await Assert.ThrowsAsync<RunActionException>(() => app.Run("Fail", null!, new EchoRequest { Text = "boom" }));
+        var untranslated = await Assert.ThrowsAsync<RunActionException>(() => app.Run("Fail", null!, new EchoRequest { Text = "Disk full" }));
+
+        Assert.Equal("It broke", translated.InnerException!.Message);
+        Assert.Equal("Disk full", untranslated.InnerException!.Message);
     }
 
     [Fact]

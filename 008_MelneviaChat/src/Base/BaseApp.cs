@@ -65,9 +65,9 @@ public abstract class BaseApp<TContext>(ITranslator? translator = null)
             }
             catch (Exception e)
             {
-                // The translators shown here never return null, so the message always passes
-                // through the translator before becoming the inner exception text.
-                if (Translator != null && Translator[e.Message] != null)
+                // A message that is a key of the app's texts is passed on translated. The
+                // translators give "[key]" for a key they lack: such a message is passed on as is.
+                if (Translator != null && Translator[e.Message] != $"[{e.Message}]")
                 {
                     throw new RunActionException(Id, Name, actionName, new Exception(Translator[e.Message], e),
                         argument);
