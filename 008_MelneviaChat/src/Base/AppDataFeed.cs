@@ -46,14 +46,14 @@ public class AppDataFeed : IAppDataFeed
     private Task SendInternal(IPayload data, string targetUserId)
     {
         // The payload is serialized with the serializer's default options, not the resolver's
-        // options.
+        // options, by its own type, so the members of the app's payload are sent.
         return _context.RunAction("Chat.Client.ChatApp", "SendFeedPayload", new SendFeedPayloadRequest()
         {
             TargetUserId = targetUserId,
             FeedUserId = FeedUserId,
             D = new SecuredData()
             {
-                C = JsonSerializer.Serialize(data)
+                C = JsonSerializer.Serialize(data, data.GetType())
             }
         });
     }
