@@ -172,6 +172,7 @@ namespace Melnevia.Chat.Crypt
 
             pgpAppId = app.Id;
 
+            await ListenForUserChange(client);
             await EnableCryptIfUserSignedIn(client);
         }
 
@@ -192,16 +193,20 @@ namespace Melnevia.Chat.Crypt
         public async Task ListenForUserChange(IClient client)
         {
             // Every call adds another handler, so calling this twice runs setup twice per change.
-            client.SignedInStatusChange += async status =>
+            client.SignedInStatusChange += status =>
             {
                 if (status.IsConnected && client.IsSignedIn)
                 {
-                    await SetupCryptForMelneviaUser(sessionService.State().MelneviaUserId);
+                    // A sign-in is raised while the transport hands on its response, and it hands
+                    // on nothing else meanwhile: the setup's own requests are answered only after
+                    // this handler returns, so the setup runs on a task of its own.
+                    _ = Task.Run(() => SetupCryptForMelneviaUser(sessionService.State().MelneviaUserId));
                 }
                 else
                 {
                     ClearUserKeys();
                 }
+                return Task.CompletedTask;
             };
         }
 

@@ -1,16 +1,21 @@
 using System.Reflection;
+using Chat.Model.Messages;
+using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Abstraction.Payloads;
 using Melnevia.Chat.Client;
 using Melnevia.Chat.Client.Components;
+using Melnevia.Chat.Client.Components.Logic;
 using Melnevia.Chat.Client.Logic;
 using Melnevia.Chat.Client.Shared;
+using Melnevia.Chat.Crypt;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Hosting;
+using PGP.Model;
 
 namespace Melnevia.Tests;
 
@@ -32,10 +37,10 @@ public class ClientStartTests : IDisposable
         _data.Delete(true);
     }
 
-    private static MauiApp StartClient() => MauiProgram.CreateMauiApp(preInit: () =>
+    private static MauiApp StartClient(int port = 1) => MauiProgram.CreateMauiApp(preInit: () =>
     {
         MainHelpers.Url = "127.0.0.1";
-        MainHelpers.Port = 1;
+        MainHelpers.Port = port;
         MainHelpers.UseWebSocket = false;
         return Task.CompletedTask;
     });
@@ -86,5 +91,46 @@ public class ClientStartTests : IDisposable
 
         Assert.Equal("token/tester", session?.Token);
         Assert.True(File.Exists(Path.Combine(_data.FullName, "Melnevia.Chat.Client", "melnevia-session")));
+    }
+
+    /// <summary>
+    /// The client started as the head starts it, against the server stand-in: once its user signs
+    /// in (Settings never opened), a message to a contact goes out encrypted for both users' keys;
+    /// the contact decrypts what the server relays, and the sender's own copy reads back decrypted
+    /// in a page's scope.
+    /// </summary>
+    [Fact]
+    public async Task AfterASignInAChatMessageIsSentEncryptedAndReadsBackDecrypted()
+    {
+        var (host, port, outbox) = await ServerTests.StartServer(("tester", "tester@mail.example", "Tester"), ("friend", "friend@mail.example", "Friend"));
+        using var _ = host;
+        using var friend = ClientLogicTests.Client(new MemoryDeviceStorage(), port);
+        await friend.ServiceProvider.GetRequiredService<ISessionService>().LoadSession();
+        await ServerTests.SignIn(friend.ServiceProvider.GetRequiredService<IClient>(), "friend@mail.example", outbox);
+        await friend.ServiceProvider.GetRequiredService<IApplicationManager>().Init();
+        var friendCrypt = ActivatorUtilities.CreateInstance<PgpCryptService>(friend.ServiceProvider);
+        await friendCrypt.Init(friend.ServiceProvider.GetRequiredService<IClient>());
+        var relayed = new TaskCompletionSource<string>();
+        friend.ServiceProvider.GetRequiredService<IClientTransport>().Subscribe<IncomingChatPayloadRequest>((_, d, _) => Task.FromResult(relayed.TrySetResult(d.D.C)));
+
+        var services = StartClient(port).Services;
+        await services.GetRequiredService<IAutoStart>().SecondInit();
+        var ownCopy = new TaskCompletionSource<string>();
+        services.GetRequiredService<IClientTransport>().Subscribe<IncomingChatPayloadRequest>((_, d, _) => Task.FromResult(ownCopy.TrySetResult(d.D.C)));
+        await ServerTests.SignIn(services.GetRequiredService<IClient>(), "tester@mail.example", outbox);
+        // The keys are made and published on a task of their own once the sign-in is heard.
+        var runner = services.GetRequiredService<IApplicationRunner>();
+        for (var i = 0; i < 300 && string.IsNullOrEmpty(((UserPublicKeyResponse)await runner.RunAction("PGP.Client.PGPApp", "GetUserPublicKey", new UserPublicKeyRequest())).PublicKey); i++)
+            await Task.Delay(100);
+
+        await runner.RunAction("Chat.Client.ChatApp", "SendMessageToContact",
+            new SendMessageToContactRequest { MelneviaId = "friend", MessagePayload = "hello friend" });
+
+        var sent = await relayed.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal("\"hello friend\"", await friendCrypt.Decrypt<string>(sent));
+        // The chat screens decrypt with the crypto service of their page's scope.
+        await using var page = services.CreateAsyncScope();
+        Assert.Equal("\"hello friend\"", await page.ServiceProvider.GetRequiredService<ICrypt>().Decrypt<string>(await ownCopy.Task.WaitAsync(TimeSpan.FromSeconds(10))));
+        await host.StopAsync();
     }
 }

@@ -23,7 +23,7 @@ public class ServerTests
     [Fact]
     public async Task SeededUserSignsInWithTheMailedCodeAndOnlyItsSessionReadsItsProfile()
     {
-        var (host, port, outbox) = await StartServer("u1", "Ann@Mail.Example", "Ann");
+        var (host, port, outbox) = await StartServer(("u1", "Ann@Mail.Example", "Ann"));
         using var _ = host;
         using var scope = ClientLogicTests.Client(new MemoryDeviceStorage(), port);
         var client = scope.ServiceProvider.GetRequiredService<IClient>();
@@ -60,14 +60,11 @@ public class ServerTests
     [Fact]
     public async Task PublishedKeyIsSetOnceAndReplacedOnlyByRecreation()
     {
-        var (host, port, outbox) = await StartServer("u2", "bo@mail.example", "Bo");
+        var (host, port, outbox) = await StartServer(("u2", "bo@mail.example", "Bo"));
         using var _ = host;
         using var scope = ClientLogicTests.Client(new MemoryDeviceStorage(), port);
-        var client = scope.ServiceProvider.GetRequiredService<IClient>();
         await scope.ServiceProvider.GetRequiredService<ISessionService>().LoadSession();
-        await client.Request<SignInResponse>(new SignInRequest { Email = "bo@mail.example" });
-        var code = Regex.Match(await File.ReadAllTextAsync(Directory.GetFiles(outbox).Single()), @">(\d{9})<").Groups[1].Value;
-        await client.Request<VerifyTokenResponse>(new VerifyToken { Email = "bo@mail.example", Code = code });
+        await SignIn(scope.ServiceProvider.GetRequiredService<IClient>(), "bo@mail.example", outbox);
         await scope.ServiceProvider.GetRequiredService<IApplicationManager>().Init();
         var runner = scope.ServiceProvider.GetRequiredService<IApplicationRunner>();
         async Task<string?> ServerKey() =>
@@ -88,19 +85,28 @@ public class ServerTests
         Directory.Delete(outbox, true);
     }
 
+    /// <summary>Signs a seeded user in with the code the server stand-in mailed to the outbox.</summary>
+    internal static async Task SignIn(IClient client, string email, string outbox)
+    {
+        await client.Request<SignInResponse>(new SignInRequest { Email = email });
+        var mail = await File.ReadAllTextAsync(Directory.GetFiles(outbox, $"*{email}.eml").Max()!);
+        await client.Request<VerifyTokenResponse>(new VerifyToken { Email = email, Code = Regex.Match(mail, @">(\d{9})<").Groups[1].Value });
+    }
+
     /// <summary>
-    /// The server stand-in's host and broker on a free loopback port, with one user seeded and the
+    /// The server stand-in's host and broker on a free loopback port, with the users seeded and the
     /// mails written to a new folder.
     /// </summary>
-    private static async Task<(IHost Host, int Port, string Outbox)> StartServer(string id, string email, string name)
+    internal static async Task<(IHost Host, int Port, string Outbox)> StartServer(params (string Id, string Email, string Name)[] users)
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         var outbox = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        var host = MelneviaServer.Program.CreateHost($"--Server:Port={port}", $"--Server:Outbox={outbox}",
-            $"--Server:Users:0:Id={id}", $"--Server:Users:0:Email={email}", $"--Server:Users:0:Name={name}");
+        var host = MelneviaServer.Program.CreateHost(users.SelectMany((u, i) => new[]
+            { $"--Server:Users:{i}:Id={u.Id}", $"--Server:Users:{i}:Email={u.Email}", $"--Server:Users:{i}:Name={u.Name}" })
+            .Concat([$"--Server:Port={port}", $"--Server:Outbox={outbox}"]).ToArray());
         await host.StartAsync();
         return (host, port, outbox);
     }

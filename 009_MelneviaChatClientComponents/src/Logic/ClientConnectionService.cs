@@ -17,19 +17,22 @@ public class ClientConnectionService
     private readonly IDialogService dialogService;
     private readonly ITranslator<TransC> translator;
     private readonly ISessionService sessionService;
+    private readonly ICrypt crypt;
 
     public ClientConnectionService(
         IClient client,
         IClientTransport clientTransport,
         IDialogService dialogService,
         ITranslator<TransC> translator,
-        ISessionService sessionService)
+        ISessionService sessionService,
+        ICrypt crypt)
     {
         this.client = client;
         this.clientTransport = clientTransport;
         this.dialogService = dialogService;
         this.translator = translator;
         this.sessionService = sessionService;
+        this.crypt = crypt;
         // Subscribed in the constructor so status changes are handled from the first Connect on.
         clientTransport.ConnectionStatusChange += _transport_ConnectionStatusChange;
         client.SignedInStatusChange += _client_SignedInStatusChange;
@@ -37,7 +40,8 @@ public class ClientConnectionService
 
     /// <summary>
     /// Connects only when a session is stored; errors from Connect or the token request go through
-    /// dialogService.Handle.
+    /// dialogService.Handle. Then the crypto service is set up for the signed-in user and for each
+    /// later sign-in.
     /// </summary>
     public async Task Init()
     {
@@ -50,6 +54,8 @@ public class ClientConnectionService
                 return await client.Request<UseTokenResponse>(new UseTokenRequest());
             });
         }
+
+        await crypt.Init(client);
     }
 
     private Task _client_SignedInStatusChange(MelneviaConnectionStatus arg)
