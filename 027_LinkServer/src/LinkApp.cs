@@ -1,5 +1,6 @@
 using Link.Model;
 using Melnevia.Chat.Abstraction;
+using Melnevia.Chat.Abstraction.Base;
 using Melnevia.Chat.Abstraction.Extensions;
 using Melnevia.Chat.Abstraction.Server;
 
@@ -22,6 +23,7 @@ public class LinkApp : Melnevia.Chat.Base.Server.BaseServerApp
         AddAction<GenerateLinkRequest, GenerateLinkResponse>(GenerateLink);
         AddAction<GetPublicLinkRequest, GetPublicLinkResponse>(OpenPublicLink);
         AddAction<LinkListRequest, LinkList>(List);
+        AddAction<DeleteLinkRequest, BasePayloadWithError>(DeleteLink);
 
         return Task.CompletedTask;
     }
@@ -35,8 +37,8 @@ public class LinkApp : Melnevia.Chat.Base.Server.BaseServerApp
         if (string.IsNullOrEmpty(context.MelneviaIdSender))
             throw new Melnevia.Chat.Abstraction.Exceptions.MelneviaException("Not authenticated");
 
-        // Only the sender's own links are listed. Type is the value of the first "type" argument,
-        // or null when there is none.
+        // Only the sender's own links are listed. Type and Description are the values of the first
+        // "type" and "description" arguments, or null when there is none.
         var list = context.Repository.Query<PublicLink>()
             .Where(link => link.Owner == context.MelneviaIdSender && link.Action == MelneviaAction.NotId)
             .Select(link => new
@@ -44,7 +46,8 @@ public class LinkApp : Melnevia.Chat.Base.Server.BaseServerApp
                 link.Id,
                 link.Url,
                 link.Action,            
-                Type = link.Arguments.Where(a => a.K == "type").Select(a => a.V).FirstOrDefault()
+                Type = link.Arguments.Where(a => a.K == "type").Select(a => a.V).FirstOrDefault(),
+                Description = link.Arguments.Where(a => a.K == "description").Select(a => a.V).FirstOrDefault()
             });
         return new LinkList()
         {
@@ -53,7 +56,8 @@ public class LinkApp : Melnevia.Chat.Base.Server.BaseServerApp
                 Id = l.Id,
                 Url = l.Url,
                 Action = l.Action,
-                Type = l.Type
+                Type = l.Type,
+                Description = l.Description
             }).ToList()
         };
     }
@@ -113,6 +117,23 @@ public class LinkApp : Melnevia.Chat.Base.Server.BaseServerApp
         r.Url = url;
 
         return r;
+    }
+
+    /// <summary>
+    /// Deletes one of the sender's own links; an unknown id, or another user's link, gets the
+    /// translated "notFound" error and the link stays.
+    /// </summary>
+    public async Task<BasePayloadWithError> DeleteLink(IMelneviaServerContext context, DeleteLinkRequest request)
+    {
+        if (string.IsNullOrEmpty(context.MelneviaIdSender))
+            throw new Melnevia.Chat.Abstraction.Exceptions.MelneviaException("Not authenticated");
+
+        var link = await context.Repository.FindById<PublicLink>(request.Id);
+        if (link == null || link.Owner != context.MelneviaIdSender)
+            return new BasePayloadWithError().WithError(_translator, request, "notFound");
+
+        await context.Repository.Delete<PublicLink>(link.Id);
+        return new BasePayloadWithError();
     }
 
     #endregion

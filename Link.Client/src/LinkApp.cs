@@ -1,5 +1,6 @@
 using Link.Model;
 using Melnevia.Chat.Abstraction;
+using Melnevia.Chat.Abstraction.Base;
 using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Base.I18N;
 using Melnevia.Chat.Client.Base.Abstractions;
@@ -22,6 +23,7 @@ public class LinkApp : BaseFatClientApp
         AddAction<GenerateMelneviaPayloadEntityLinkRequest, GenerateLinkResponse>(GenerateLinkWithData);
         AddAction<LinkList>(List);
         AddAction<OpenPublicLinkRequest, GetPublicLinkResponse>(OpenLink);
+        AddAction<DeleteLinkRequest, BasePayloadWithError>(DeleteLink);
 
         return Task.CompletedTask;
     }
@@ -36,12 +38,12 @@ public class LinkApp : BaseFatClientApp
 
     /// <summary>
     /// Stores the enveloped payload as a LoadAndShow link, read back by its "type" and "data"
-    /// arguments.
+    /// arguments; its "description" is what the link list shows.
     /// </summary>
     public async Task<GenerateLinkResponse> GenerateLinkWithData(IFatClientContext context, GenerateMelneviaPayloadEntityLinkRequest request)
     {
         var generate = new GenerateLinkRequest(MelneviaAction.LoadAndShow, request.Culture,
-            ("type", request.Type), ("data", request.Data));
+            ("type", request.Type), ("data", request.Data), ("description", request.Description));
 
         return await context.Client.Request<GenerateLinkResponse>(generate);
     }
@@ -57,5 +59,13 @@ public class LinkApp : BaseFatClientApp
     public async Task<GetPublicLinkResponse> OpenLink(IFatClientContext context, OpenPublicLinkRequest request)
     {
         return await context.Client.Request<GetPublicLinkResponse>(new GetPublicLinkRequest { Id = request.Id });
+    }
+
+    /// <summary>
+    /// Deletes one of the signed-in user's own links; the server refuses any other id.
+    /// </summary>
+    public async Task<BasePayloadWithError> DeleteLink(IFatClientContext context, DeleteLinkRequest request)
+    {
+        return await context.Client.Request<BasePayloadWithError>(request);
     }
 }

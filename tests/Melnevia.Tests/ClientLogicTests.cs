@@ -78,9 +78,9 @@ public class ClientLogicTests
 {
     /// <summary>
     /// The client's services as 033 AddMelneviaMobileClient and 005 MauiProgram register them, with
-    /// the transport pointed at port on this machine.
+    /// the transport pointed at port on this machine and the apps a test adds.
     /// </summary>
-    internal static IServiceScope Client(MemoryDeviceStorage storage, int port = 1)
+    internal static IServiceScope Client(MemoryDeviceStorage storage, int port = 1, Action<IServiceCollection>? apps = null)
     {
         var services = new ServiceCollection();
         services.AddSingleton(typeof(ILogger<>), typeof(NullLogger<>));
@@ -93,6 +93,7 @@ public class ClientLogicTests
         services.AddCryptoGraphy();
         services.AddClientStateForMobileAndDesktop();
         services.AddPGP();
+        apps?.Invoke(services);
         services.AddMqClient();
         services.ConfigureDefaultMqClient("w-", IPAddress.Loopback.ToString(), port, false);
         return services.BuildServiceProvider(true).CreateScope();

@@ -57,13 +57,13 @@ public class ContactsLinkProfileTests
         var app = await App<LinkApp>(new ServiceCollection().AddApplication<LinkApp>().BuildServiceProvider());
 
         var created = await app.Run("GenerateLinkWithData", new FatContext(client),
-            new GenerateMelneviaPayloadEntityLinkRequest { Type = "Puzzle.PlayHouseData", Data = "{\"Name\":\"x\"}", Culture = "pl-PL" });
+            new GenerateMelneviaPayloadEntityLinkRequest { Type = "Puzzle.PlayHouseData", Data = "{\"Name\":\"x\"}", Description = "d", Culture = "pl-PL" });
         var read = await app.Run("OpenLink", new FatContext(client), new OpenPublicLinkRequest { Id = "l1" });
 
         Assert.Equal("https://chatapp.example/?i=l1", Assert.IsType<GenerateLinkResponse>(created).Url);
         var sent = Assert.IsType<GenerateLinkRequest>(client.Sent[0]);
         Assert.Equal((MelneviaAction.LoadAndShow, "pl-PL"), (sent.Action, sent.Culture));
-        Assert.Equal([new("type", "Puzzle.PlayHouseData"), new("data", "{\"Name\":\"x\"}")], sent.Arguments);
+        Assert.Equal([new("type", "Puzzle.PlayHouseData"), new("data", "{\"Name\":\"x\"}"), new("description", "d")], sent.Arguments);
         Assert.Same(opened, read);
     }
 

@@ -1,15 +1,21 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using Link.Client;
+using Link.Model;
+using Melnevia.Chat.Abstraction;
+using Melnevia.Chat.Abstraction.Base;
 using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Abstraction.Exceptions;
 using Melnevia.Chat.Abstraction.Extensions;
 using Melnevia.Chat.Abstraction.Payloads;
+using Melnevia.Chat.Base;
 using Melnevia.Chat.Client.Logic;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using PGP.Model;
 using Profile.Model;
+using Puzzle.Client;
 
 namespace Melnevia.Tests;
 
@@ -23,7 +29,7 @@ public class ServerTests
     [Fact]
     public async Task SeededUserSignsInWithTheMailedCodeAndOnlyItsSessionReadsItsProfile()
     {
-        var (host, port, outbox) = await StartServer("u1", "Ann@Mail.Example", "Ann");
+        var (host, port, outbox) = await StartServer(("u1", "Ann@Mail.Example", "Ann"));
         using var _ = host;
         using var scope = ClientLogicTests.Client(new MemoryDeviceStorage(), port);
         var client = scope.ServiceProvider.GetRequiredService<IClient>();
@@ -60,7 +66,7 @@ public class ServerTests
     [Fact]
     public async Task PublishedKeyIsSetOnceAndReplacedOnlyByRecreation()
     {
-        var (host, port, outbox) = await StartServer("u2", "bo@mail.example", "Bo");
+        var (host, port, outbox) = await StartServer(("u2", "bo@mail.example", "Bo"));
         using var _ = host;
         using var scope = ClientLogicTests.Client(new MemoryDeviceStorage(), port);
         var client = scope.ServiceProvider.GetRequiredService<IClient>();
@@ -89,18 +95,68 @@ public class ServerTests
     }
 
     /// <summary>
-    /// The server stand-in's host and broker on a free loopback port, with one user seeded and the
+    /// Puzzle's ConfigurePublicLink keeps one of a user's three play links, deleting the others
+    /// through the client Link app and the Link server, and the kept one lists its description;
+    /// another user's delete of it is refused with "notFound", the owner's own delete removes it.
+    /// </summary>
+    [Fact]
+    public async Task PublicLinkKeepsOnePlayLinkAndOnlyItsOwnerDeletesIt()
+    {
+        var (host, port, outbox) = await StartServer(("u3", "cy@mail.example", "Cy"), ("u4", "di@mail.example", "Di"));
+        using var _ = host;
+        async Task<IServiceScope> SignIn(string email)
+        {
+            var scope = ClientLogicTests.Client(new MemoryDeviceStorage(), port, s => { s.AddApplication<LinkApp>(); s.AddPuzzle(); });
+            var client = scope.ServiceProvider.GetRequiredService<IClient>();
+            await scope.ServiceProvider.GetRequiredService<ISessionService>().LoadSession();
+            await client.Request<SignInResponse>(new SignInRequest { Email = email });
+            var mail = Directory.GetFiles(outbox).Select(File.ReadAllText).Single(m => m.Contains("To: " + email));
+            await client.Request<VerifyTokenResponse>(new VerifyToken { Email = email, Code = Regex.Match(mail, @">(\d{9})<").Groups[1].Value });
+            await scope.ServiceProvider.GetRequiredService<IApplicationManager>().Init();
+            return scope;
+        }
+        using var owner = await SignIn("cy@mail.example");
+        using var other = await SignIn("di@mail.example");
+        var runner = owner.ServiceProvider.GetRequiredService<IApplicationRunner>();
+        var enveloper = owner.ServiceProvider.GetRequiredService<IPlatformServices>().EnveloperService;
+        async Task<List<UserLink>> Links() => ((LinkList)await runner.RunAction("Link.Client.LinkApp", "List", null)).D;
+        Task<IPayload> Delete(IServiceScope scope, string id) => scope.ServiceProvider.GetRequiredService<IApplicationRunner>()
+            .RunAction("Link.Client.LinkApp", "DeleteLink", new DeleteLinkRequest { Id = id });
+
+        for (var i = 0; i < 3; i++)
+            await runner.RunAction("Link.Client.LinkApp", "GenerateLinkWithData",
+                new GenerateMelneviaPayloadEntityLinkRequest(new PlayHouseData { Name = "PlayHouse for Cy" }, enveloper, "Play Puzzle Game"));
+        var first = (await Links())[0].Id;
+        var data = (PlayHouseData)await runner.RunAction("Puzzle.Client.App", "ConfigurePublicLink", null);
+
+        Assert.Equal("PlayHouse for Cy", data.Name);
+        var kept = Assert.Single(await Links());
+        Assert.Equal((first, "Play Puzzle Game"), (kept.Id, kept.Description));
+        Assert.Equal("notFound", ((BasePayloadWithError)await Delete(other, first)).Code);
+        Assert.Equal("notFound", ((BasePayloadWithError)await Delete(owner, "no-such-link")).Code);
+        Assert.Single(await Links());
+        Assert.False(((BasePayloadWithError)await Delete(owner, first)).IsError());
+        Assert.Empty(await Links());
+
+        await owner.ServiceProvider.GetRequiredService<IClientTransport>().Disconnect();
+        await other.ServiceProvider.GetRequiredService<IClientTransport>().Disconnect();
+        await host.StopAsync();
+        Directory.Delete(outbox, true);
+    }
+
+    /// <summary>
+    /// The server stand-in's host and broker on a free loopback port, with the users seeded and the
     /// mails written to a new folder.
     /// </summary>
-    private static async Task<(IHost Host, int Port, string Outbox)> StartServer(string id, string email, string name)
+    private static async Task<(IHost Host, int Port, string Outbox)> StartServer(params (string Id, string Email, string Name)[] users)
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         var outbox = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        var host = MelneviaServer.Program.CreateHost($"--Server:Port={port}", $"--Server:Outbox={outbox}",
-            $"--Server:Users:0:Id={id}", $"--Server:Users:0:Email={email}", $"--Server:Users:0:Name={name}");
+        var host = MelneviaServer.Program.CreateHost([$"--Server:Port={port}", $"--Server:Outbox={outbox}",
+            .. users.SelectMany((u, i) => new[] { $"--Server:Users:{i}:Id={u.Id}", $"--Server:Users:{i}:Email={u.Email}", $"--Server:Users:{i}:Name={u.Name}" })]);
         await host.StartAsync();
         return (host, port, outbox);
     }

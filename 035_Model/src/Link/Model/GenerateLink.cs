@@ -61,4 +61,9 @@ namespace Link.Model
     public class LinkListRequest : BasePayload
     {        
     }
+
+    public class DeleteLinkRequest : BasePayload
+    {
+        public string? Id { get; set; }
+    }
 }
