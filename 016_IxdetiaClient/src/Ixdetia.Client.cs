@@ -32,6 +32,7 @@ public class Plus10App : BaseFatClientApp
         AddAction<Plus10Invitation>(MelneviaMain);
         AddAction<Plus10AcceptRequest, Plus10AcceptResponse>(AcceptInvitation);
         AddAction<Melnevia.Chat.Abstraction.Base.BasePayload<List<string>>>(PendingInvitedEmails);
+        AddAction<Plus10InvitationsSummary>(ListInvitations);
         AddAction<Melnevia.Chat.Abstraction.Base.BasePayload>(ToggleIsUtility);
         return Task.CompletedTask;
     }
@@ -50,6 +51,9 @@ public class Plus10App : BaseFatClientApp
 
     public async Task<Melnevia.Chat.Abstraction.Base.BasePayload<List<string>>> PendingInvitedEmails(Melnevia.Chat.Abstraction.Client.IFatClientContext arg)
         => await arg.Client.Request<Melnevia.Chat.Abstraction.Base.BasePayload<List<string>>>(new InvitedEmailsListRequest());
+
+    public async Task<Plus10InvitationsSummary> ListInvitations(Melnevia.Chat.Abstraction.Client.IFatClientContext context)
+        => await context.Client.Request<Plus10InvitationsSummary>(new Plus10InvitationRequestList());
 
     public async Task<Plus10Invitation> CreateInvitation(Melnevia.Chat.Abstraction.Client.IFatClientContext context)
     {

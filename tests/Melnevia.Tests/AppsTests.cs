@@ -113,8 +113,11 @@ public class AppsTests
         // As 050 registers the invitation control.
         ctx.Services.AddFatControl<Plus10InvitationControl, Plus10App>();
         var (app, context) = await Plus10(ctx.Services, client);
-        var invitation = new Plus10Invitation { Id = "i1", State = Plus10Invitation.Status.Sent, EmailAddres = "eve@example.org" };
+        var invitation = new Plus10Invitation { Id = "i1", State = Plus10Invitation.Status.Sent, EmailAddres = "eve@example.org", InvitationOwner = "tess" };
         var cut = ctx.Render(Shown(ctx.Services.GetServices<IControlDefinition>(), invitation, app, context));
+        // The texts show the sender and the link the form was opened from.
+        Assert.Contains("You received an invitation for tess.", cut.Markup);
+        Assert.Contains("<a href=\"http://localhost/\">http://localhost/</a>", cut.Markup);
 
         cut.FindAll("input")[0].Input("Eve");
         cut.FindAll("input")[1].Input("eve@example.org");
@@ -207,7 +210,7 @@ public class AppsTests
     }
 
     /// <summary>The Plus10 app and its texts as 050 registers them.</summary>
-    private static async Task<(IApp<IFatClientContext>, IFatClientContext)> Plus10(IServiceCollection services, IClient client)
+    internal static async Task<(IApp<IFatClientContext>, IFatClientContext)> Plus10(IServiceCollection services, IClient client)
     {
         services.AddApplication<Plus10App>();
         services.AddTranslations<Ixdetia.Model.Translations>();

@@ -372,7 +372,7 @@ namespace Ixdetia.Model {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Sign In or Register to Melnevia.org.
+        ///   Looks up a localized string similar to &lt;p&gt;{2}: {1}&lt;/p&gt;&lt;a href=&quot;{0}&quot;&gt;Sign In or Register to Melnevia.org&lt;/a&gt;.
         /// </summary>
         public static string plus10InvitationEmail {
             get {
@@ -426,7 +426,7 @@ namespace Ixdetia.Model {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Not Used.
+        ///   Looks up a localized string similar to State: {0}.
         /// </summary>
         public static string State_0 {
             get {
