@@ -80,8 +80,9 @@ public static class IoC
     public static IServiceCollection AddCryptoGraphy(this IServiceCollection services)
     {
         // AddMelneviaClientLogic already registers ICrypt. Calling both adds a second
-        // registration, and the last one added is what a single resolve returns.
-        services.AddScoped<ICrypt, PgpCryptService>();
+        // registration, and the last one added is what a single resolve returns: on mobile and
+        // desktop one session serves the whole process, so the apps and every page share its keys.
+        services.AddSingleton<ICrypt, PgpCryptService>();
         return services;
     }
 }
