@@ -140,8 +140,9 @@ public class JSApplicationControl : BasePayloadControlThinClient<JSApplicationPa
             // The application is built from the current Payload with the injected engine provider.
             // Payload is non-null here, because the button only renders when it is set.
             var newApplication = await Application.CreateAppInGui(JSEngineProvider, this.Payload);
-            // Installs under the package's ApplicationId taken from the newly built application.
-            await manager.Install(newApplication.Package.ApplicationId, newApplication);
+            // Installs under the application's local id (author and package ids), which the SDK
+            // looks up to tell an installed project.
+            await manager.Install(newApplication.GenerateLocalId(), newApplication);
             // The callback has no payload to return, so it returns null.
             return null;
         });

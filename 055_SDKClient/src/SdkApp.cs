@@ -100,9 +100,10 @@ public class SdkApp : BaseThinClientApp
         }
         // Check if the application is already installed using a local app id
         string userId = context.User.Id;
-        // The installed key combines user and app, e.g. user "u1" with appId "3f2b…" gives
-        // "u1-3f2b…". The same appId is therefore allowed once per user.
-        string localAppId = $"{userId}-{appId}";
+        // The installed key is the JS application's local id, user and app joined as
+        // JSApplicationWrapper.GenerateLocalId joins them: user "u1" with appId "3f2b…" gives
+        // "u1_-_3f2b…". The same appId is therefore allowed once per user.
+        string localAppId = $"{userId}_-_{appId}";
         var installedApp = applicationManager.GetApplications()
             .ToList()
             .FirstOrDefault(e => e.Key == localAppId);

@@ -1,3 +1,4 @@
+using System.Text.Json;
 using Bunit;
 using Chat.GUI;
 using Chat.Model;
@@ -6,13 +7,16 @@ using Ixdetia.Client;
 using Ixdetia.GUI;
 using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Abstraction.Client;
+using Melnevia.Chat.Abstraction.Exceptions;
 using Melnevia.Chat.Abstraction.Models;
 using Melnevia.Chat.Abstraction.Payloads;
 using Melnevia.Chat.Base;
 using Melnevia.Chat.Base.I18N;
+using Melnevia.Chat.Client.Components;
 using Melnevia.Chat.Client.Controls;
 using Melnevia.Chat.Id;
 using Melnevia.Chat.Ixdetia;
+using Melnevia.Chat.JSApplication;
 using Melnevia.Chat.JSApplication.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
@@ -153,45 +157,89 @@ public class AppsTests
     }
 
     [Fact]
-    public async Task SdkProjectCreatedIsListedAndOpensAsAPackageOfItsFiles()
+    public Task SdkProjectCreatedIsListedAndOpensAsAPackageOfItsFiles() => InDocuments(async () =>
     {
-        // The projects folder is the user's documents folder, which XDG's user-dirs.dirs names on Linux.
+        using var ctx = new BunitContext();
+        ctx.Services.AddSDKWithGUI();
+        Controls(ctx.Services);
+        ctx.Services.AddSingleton(Substitute.For<IJSEngine>());
+        var applications = Substitute.For<IApplicationManager>();
+        applications.GetApplications().Returns([]);
+        ctx.Services.AddSingleton(applications);
+        var app = (SdkApp)ctx.Services.GetRequiredService<IApp>();
+        await app.Init("sdk", null!);
+        var context = Substitute.For<IThinClientContext>();
+        context.User.Returns(new UserReference { Id = "alice" });
+
+        var project = (MelneviaApplicationProject)await app.Run("CreatNewApplication", context);
+        var list = (ProjectList)await app.Run("ListProjects", context);
+        var frame = Substitute.For<IFrame>();
+        var cut = ctx.Render(Shown(ctx.Services.GetServices<IControlDefinition>(), list, app, context, frame));
+        cut.Find("li button").Click();
+        // The click's handler reads the project's files before it shows the package.
+        cut.WaitForAssertion(() => Assert.Single(frame.ReceivedCalls()));
+
+        var package = (JSApplicationPackage)frame.ReceivedCalls().Single().GetArguments()[0]!;
+        Assert.Equal(project.Name, package.Name);
+        Assert.Equal("alice", package.AuthorId);
+        Assert.Equal(["README.md", "main.js", "package.json"], package.Files.Select(f => f.FileName).Order(StringComparer.Ordinal));
+    });
+
+    [Fact]
+    public Task SdkPackageInstallsInTheSandboxThatTheMenusJSButtonOpensAndIsThenKnownAsInstalled() => InDocuments(async () =>
+    {
+        await using var ctx = new BunitContext();
+        ShellTests.ClientRegistrations(ctx.Services);
+        // The page's sandbox, 009's melneviaScript.js that 034's engine imports: it takes the
+        // package's modules and answers the manifest read with one action.
+        var sandbox = ctx.JSInterop.SetupModule("./_content/Melnevia.Chat.Client.Components/melneviaScript.js");
+        sandbox.SetupVoid("initializeSandbox", "js-sandbox-iframe").SetVoidResult();
+        sandbox.Setup<bool>("injectPredefinedModuleInSandbox", _ => true).SetResult(true);
+        Answer(sandbox, "evaluateInSandbox", typeof(JSManifest), """{"success":true,"result":{"actions":[{"name":"Hello","functionName":"hello"}]}}""");
+        var page = ctx.Render<Main>();
+        var apps = ctx.Services.GetRequiredService<IApplicationManager>().GetApplications().Select(a => a.Value).ToList();
+        var sdk = apps.OfType<SdkApp>().Single();
+        var context = Substitute.For<IThinClientContext>();
+        context.User.Returns(new UserReference { Id = "alice" });
+        var project = (MelneviaApplicationProject)await sdk.Run("CreatNewApplication", context);
+        var package = (JSApplicationPackage)await sdk.Run("Load", context, project);
+        var control = ctx.Render(Shown(ctx.Services.GetServices<IControlDefinition>(), package, apps.OfType<JSApplicationManagerApp>().Single(), context));
+
+        page.FindAll("#melneviaDesktopMenu button").Single(b => b.TextContent.Trim() == "JS").Click();
+        control.Find("button.btn-success").Click();
+
+        page.WaitForAssertion(() => Assert.Equal($"[{project.Name}]", page.FindAll("#melneviaDesktopMenu .dropdown-item").Last().TextContent));
+        Assert.Equal("main", sandbox.Invocations["injectPredefinedModuleInSandbox"][0].Arguments[0]);
+        var again = await Assert.ThrowsAsync<RunActionException>(() => sdk.Run("Load", context, project));
+        Assert.Contains("already installed", again.InnerException!.Message);
+    });
+
+    /// <summary>Runs a test with the user's documents folder, which XDG's user-dirs.dirs names on Linux, a new one.</summary>
+    private static async Task InDocuments(Func<Task> test)
+    {
         var documents = Directory.CreateTempSubdirectory();
         File.WriteAllText(Path.Combine(documents.FullName, "user-dirs.dirs"), $"XDG_DOCUMENTS_DIR=\"{documents.FullName}\"\n");
         var previous = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", documents.FullName);
         try
         {
-            using var ctx = new BunitContext();
-            ctx.Services.AddSDKWithGUI();
-            Controls(ctx.Services);
-            ctx.Services.AddSingleton(Substitute.For<IJSEngine>());
-            var applications = Substitute.For<IApplicationManager>();
-            applications.GetApplications().Returns([]);
-            ctx.Services.AddSingleton(applications);
-            var app = (SdkApp)ctx.Services.GetRequiredService<IApp>();
-            await app.Init("sdk", null!);
-            var context = Substitute.For<IThinClientContext>();
-            context.User.Returns(new UserReference { Id = "alice" });
-
-            var project = (MelneviaApplicationProject)await app.Run("CreatNewApplication", context);
-            var list = (ProjectList)await app.Run("ListProjects", context);
-            var frame = Substitute.For<IFrame>();
-            var cut = ctx.Render(Shown(ctx.Services.GetServices<IControlDefinition>(), list, app, context, frame));
-            cut.Find("li button").Click();
-            // The click's handler reads the project's files before it shows the package.
-            cut.WaitForAssertion(() => Assert.Single(frame.ReceivedCalls()));
-
-            var package = (JSApplicationPackage)frame.ReceivedCalls().Single().GetArguments()[0]!;
-            Assert.Equal(project.Name, package.Name);
-            Assert.Equal("alice", package.AuthorId);
-            Assert.Equal(["README.md", "main.js", "package.json"], package.Files.Select(f => f.FileName).Order(StringComparer.Ordinal));
+            await test();
         }
         finally
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", previous);
             documents.Delete(true);
         }
+    }
+
+    /// <summary>Answers a sandbox call with 034's result wrapper around a value of the given type (the wrapper is 034's own).</summary>
+    private static void Answer(BunitJSInterop module, string identifier, Type valueType, string json)
+    {
+        var wrapper = typeof(MelneviaJsInterop).Assembly.GetType("Melnevia.Chat.Client.Controls.ResultWrapper`1")!.MakeGenericType(valueType);
+        var setup = typeof(BunitJSInteropSetupExtensions).GetMethods().Single(m => m.Name == "Setup"
+            && m.GetParameters().Select(p => p.ParameterType).SequenceEqual([typeof(BunitJSInterop), typeof(string), typeof(InvocationMatcher)]));
+        var handler = setup.MakeGenericMethod(wrapper).Invoke(null, [module, identifier, (InvocationMatcher)(_ => true)])!;
+        handler.GetType().GetMethod("SetResult")!.Invoke(handler, [JsonSerializer.Deserialize(json, wrapper, JsonSerializerOptions.Web)]);
     }
 
     /// <summary>The chat app from 044's AddChat, with the platform's pieces it takes.</summary>

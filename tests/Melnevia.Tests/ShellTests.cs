@@ -21,18 +21,7 @@ public class ShellTests
     public async Task MainOnTheStartPageShowsTheLauncherWithTheInstalledApps()
     {
         await using var ctx = new BunitContext();
-        // As the client program's container, which lets the singleton AutoStart take scoped services.
-        ctx.Services.Options = new ServiceProviderOptions { ValidateScopes = false };
-        // What the client program registers before its UI renders, the device's own services
-        // aside; the transport points at a local port where no broker listens.
-        ctx.Services.MelneviaInitilize();
-        ctx.Services.AddSingleton<IInstanceInfo, Desktop>();
-        ctx.Services.AddSingleton<IDeviceStorage, MemoryStorage>();
-        ctx.Services.AddMelneviaMobileClient();
-        ctx.Services.AddFatClientApps<NoContacts>();
-        ctx.Services.AddMqClient();
-        ctx.Services.ConfigureDefaultMqClient("w-", "127.0.0.1", 1, false);
-        ctx.Services.ConfigureAutostart([]);
+        ClientRegistrations(ctx.Services);
 
         var cut = ctx.Render<Main>();
 
@@ -45,6 +34,24 @@ public class ShellTests
         cut.WaitForAssertion(() => Assert.Equal(apps.Select(a => a.Translator[a.Name]),
             cut.FindAll("#melneviaDesktopMenu .dropdown-item").Select(e => e.TextContent)));
         Assert.Contains("Settings App", cut.Markup);
+    }
+
+    /// <summary>
+    /// What the client program registers before its UI renders, the device's own services aside;
+    /// the transport points at a local port where no broker listens.
+    /// </summary>
+    internal static void ClientRegistrations(BunitServiceProvider services)
+    {
+        // As the client program's container, which lets the singleton AutoStart take scoped services.
+        services.Options = new ServiceProviderOptions { ValidateScopes = false };
+        services.MelneviaInitilize();
+        services.AddSingleton<IInstanceInfo, Desktop>();
+        services.AddSingleton<IDeviceStorage, MemoryStorage>();
+        services.AddMelneviaMobileClient();
+        services.AddFatClientApps<NoContacts>();
+        services.AddMqClient();
+        services.ConfigureDefaultMqClient("w-", "127.0.0.1", 1, false);
+        services.ConfigureAutostart([]);
     }
 
     /// <summary>The desktop, as the client program's device info tells it.</summary>

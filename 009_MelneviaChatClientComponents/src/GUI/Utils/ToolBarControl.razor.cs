@@ -7,7 +7,8 @@ using System;
 namespace Melnevia.Chat.Client.Components.GUI.Utils
 {
     /// <summary>
-    /// Toolbar with chat, home and contacts buttons, followed by the connection and debug buttons.
+    /// Toolbar with chat, home and contacts buttons, followed by the connection, debug and JS
+    /// buttons.
     /// The button ids chatButton, homeButton and contactsButton are fixed element ids.
     /// </summary>
     public class ToolBarControl : ComponentBase
@@ -66,6 +67,9 @@ namespace Melnevia.Chat.Client.Components.GUI.Utils
             __builder.AddMarkupContent(30, "\r\n\r\n        ");
 
             __builder.OpenComponent<DebugButton>(31);
+            __builder.CloseComponent();
+
+            __builder.OpenComponent<JavaScriptButtonControl>(32);
             __builder.CloseComponent();
 
             __builder.CloseElement();
