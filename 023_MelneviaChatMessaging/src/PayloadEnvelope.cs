@@ -1,9 +1,15 @@
 using Melnevia.Chat.Abstraction;
 using Melnevia.Chat.Messaging.Json;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace Melnevia.Chat.Messaging
 {
+    /// <summary>
+    /// Read and written by the envelope converter under any options, so a payload that carries an
+    /// envelope keeps its D through a JSON round trip.
+    /// </summary>
+    [JsonConverter(typeof(EnvelopeTypeConverter<PayloadEnvelope, IPayload>))]
     public class PayloadEnvelope : GenericEnvelope<IPayload>
     {
         /// <summary>

@@ -135,7 +135,7 @@ public class AppsTests
     }
 
     [Fact]
-    public async Task PuzzleBoardShowsOnceRandomizedAndTheWinningMoveShowsTheResult()
+    public async Task PuzzleBoardShowsOnceRandomizedAndTheWinningMoveOrGenerateSuccessShowsTheResult()
     {
         using var ctx = new BunitContext();
         ctx.Services.AddPuzzle();
@@ -157,6 +157,13 @@ public class AppsTests
 
         Assert.Contains("Gratulations", cut.Markup);
         Assert.Contains("Moves: 1", cut.Markup);
+
+        // The board's GenerateSuccess action ends the game as the board stands.
+        game.Steps = 3;
+        var result = (GameResult)await app.Run("GenerateSuccess", context, game);
+        var end = ctx.Render(Shown(app.GetControls(), result, app, context)).Markup;
+        Assert.Contains("Moves: 3", end);
+        Assert.Contains($"Board number: {game.Seed}", end);
     }
 
     [Fact]

@@ -1,6 +1,9 @@
 using System.Reflection;
+using System.Threading.Channels;
 using Chat.Model.Messages;
 using Melnevia.Chat.Abstraction;
+using Installer.Model;
+using Melnevia.Chat.Abstraction.Base;
 using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Abstraction.Payloads;
 using Melnevia.Chat.Client;
@@ -9,6 +12,7 @@ using Melnevia.Chat.Client.Components.Logic;
 using Melnevia.Chat.Client.Logic;
 using Melnevia.Chat.Client.Shared;
 using Melnevia.Chat.Crypt;
+using Melnevia.Chat.Messaging;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Extensions.DependencyInjection;
@@ -97,7 +101,7 @@ public class ClientStartTests : IDisposable
     /// The client started as the head starts it, against the server stand-in: once its user signs
     /// in (Settings never opened), a message to a contact goes out encrypted for both users' keys;
     /// the contact decrypts what the server relays, and the sender's own copy reads back decrypted
-    /// in a page's scope.
+    /// in a page's scope. A payload shared with the contact reaches it the same way.
     /// </summary>
     [Fact]
     public async Task AfterASignInAChatMessageIsSentEncryptedAndReadsBackDecrypted()
@@ -110,8 +114,8 @@ public class ClientStartTests : IDisposable
         await friend.ServiceProvider.GetRequiredService<IApplicationManager>().Init();
         var friendCrypt = ActivatorUtilities.CreateInstance<PgpCryptService>(friend.ServiceProvider);
         await friendCrypt.Init(friend.ServiceProvider.GetRequiredService<IClient>());
-        var relayed = new TaskCompletionSource<string>();
-        friend.ServiceProvider.GetRequiredService<IClientTransport>().Subscribe<IncomingChatPayloadRequest>((_, d, _) => Task.FromResult(relayed.TrySetResult(d.D.C)));
+        var relayed = Channel.CreateUnbounded<string>();
+        friend.ServiceProvider.GetRequiredService<IClientTransport>().Subscribe<IncomingChatPayloadRequest>((_, d, _) => Task.FromResult(relayed.Writer.TryWrite(d.D.C)));
 
         var services = StartClient(port).Services;
         await services.GetRequiredService<IAutoStart>().SecondInit();
@@ -126,11 +130,25 @@ public class ClientStartTests : IDisposable
         await runner.RunAction("Chat.Client.ChatApp", "SendMessageToContact",
             new SendMessageToContactRequest { MelneviaId = "friend", MessagePayload = "hello friend" });
 
-        var sent = await relayed.Task.WaitAsync(TimeSpan.FromSeconds(10));
-        Assert.Equal("\"hello friend\"", await friendCrypt.Decrypt<string>(sent));
+        Assert.Equal("\"hello friend\"", await friendCrypt.Decrypt<string>(await relayed.Reader.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(10))));
         // The chat screens decrypt with the crypto service of their page's scope.
         await using var page = services.CreateAsyncScope();
         Assert.Equal("\"hello friend\"", await page.ServiceProvider.GetRequiredService<ICrypt>().Decrypt<string>(await ownCopy.Task.WaitAsync(TimeSpan.FromSeconds(10))));
+
+        // The share screen's Send: a request in its envelope, shared with the contact as a chat message.
+        await runner.RunAction("Melnevia.Chat.Client.Components.Apps.Share.ShareApp", "SendSharedData",
+            new SendShare { Data = new PayloadEnvelope(new InstallFromGithubRequest { Repo = "octo/tiny", Tag = "v1" }), UserIds = ["friend"] });
+
+        var shared = await friendCrypt.Decrypt<string>(await relayed.Reader.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(10)));
+        Assert.Contains("\"TypeName\":\"Installer.Model.InstallFromGithubRequest\"", shared);
+        Assert.Contains("\"Repo\":\"octo/tiny\",\"Tag\":\"v1\"", shared);
         await host.StopAsync();
+    }
+
+    /// <summary>The shape of 009's internal SendShareRequest, which the share screen sends.</summary>
+    private class SendShare : BasePayload
+    {
+        public PayloadEnvelope? Data { get; set; }
+        public List<string> UserIds { get; set; } = [];
     }
 }
