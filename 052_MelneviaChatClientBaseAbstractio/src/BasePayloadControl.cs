@@ -99,7 +99,7 @@ public class BasePayloadControlFatClient<T, TApp> : BasePayloadControlGeneric<T,
     /// Runs an action of another application by name through the injected runner, still wrapped by
     /// the dialog service.
     /// </summary>
-    public async Task<TResult> RunAction<TResult>(string applicationName, string actionName, IPayload? data = null)
+    public async Task<TResult> RunAction<TResult>(string applicationName, string actionName, IPayload data)
         where TResult : class, IPayload
     {
         TResult result = await DialogService.Handle<TResult>(async () =>

@@ -159,4 +159,34 @@ public class WorkflowInstallerTests
         var shown = ctx.Render<InstallationResultControl>(p => p.Add(c => c.Payload, result).Add(c => c.App, form.Instance.App));
         Assert.Contains("INVALID_REPO", shown.Find("div.alert-danger").TextContent);
     }
+
+    [Fact]
+    public async Task RegistrationFormSubmitsTheRequestAndShowsTheRegisteredApps()
+    {
+        await using var broker = await Broker.Start();
+        var registered = new List<AppRegistrationEntity>();
+        broker.ServerSide.Subscribe<RegisterAppRequest>((topic, request, token) =>
+        {
+            registered.Add(request.D);
+            return broker.ServerSide.Send(new RegisterAppResponse(), topic.Replace("/req/", "/res/"), token);
+        });
+        broker.ServerSide.Subscribe<ListRegisteredAppsRequest>((topic, _, token) =>
+            broker.ServerSide.Send(new ListRegisteredAppsResponse(registered), topic.Replace("/req/", "/res/"), token));
+        var (services, runner) = await Client(broker);
+        using var ctx = new BunitContext();
+        ctx.Services.AddFallbackServiceProvider(services);
+        var frame = Substitute.For<IFrame>();
+        var context = await runner.GetContext<AppRegistryApp>();
+        var form = ctx.Render<RegisterAppControl>(p => p
+            .Add(c => c.Payload, new ShowRegisterAppRequest(new AppRegistrationEntity { Repo = "owner/hello" }))
+            .Add(c => c.App, services.GetServices<IApp>().OfType<AppRegistryApp>().Single())
+            .Add(c => c.Ctx, context)
+            .Add(c => c.ParentFrame, frame));
+
+        form.Find("input").Change("Hello");
+        await form.Find("button.btn-primary").ClickAsync(new());
+
+        var shown = Assert.IsType<ShowRegisteredAppsRequest>(frame.ReceivedCalls().Single().GetArguments()[0]);
+        Assert.Equal("Hello", Assert.Single(shown.D).AppName);
+    }
 }

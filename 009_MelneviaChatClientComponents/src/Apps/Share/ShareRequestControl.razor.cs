@@ -24,7 +24,7 @@ public class ShareRequestControl : BasePayloadControlFatClient<ShareRequest, Sha
     {
         // The contacts app's "GetContacts" reply is nested twice, so the list itself sits at
         // contacts.D.D.
-        ListOfContacts contacts = await this.RunAction<ListOfContacts>("Contacts.Client.ContactsApp", "GetContacts");
+        ListOfContacts contacts = await this.RunAction<ListOfContacts>("Contacts.Client.ContactsApp", "GetContacts", null);
         Users.AddRange(contacts.D.D);
     }
 
