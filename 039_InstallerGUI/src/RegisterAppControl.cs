@@ -113,7 +113,7 @@ namespace Installer.GUI
             builder.AddAttribute(53, "class", "btn btn-outline-secondary");
             builder.AddAttribute(54, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Cancel));
             builder.AddAttribute(55, "disabled", _busy);
-            builder.AddContent(56, Application.Translator.Format("Installer.Client.AppRegistryApp.Cancel"));
+            builder.AddContent(56, Application.Translator.Format("Installer.Client.AppRegistryApp.RegisterApp.Cancel"));
             builder.CloseElement();
             builder.CloseElement();
 
