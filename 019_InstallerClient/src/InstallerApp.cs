@@ -549,7 +549,7 @@ public class InstallerApp : BaseThinClientApp
         HttpResponseMessage releasesResponse;
         try
         {
-            releasesResponse = await http.GetAsync($"https://api.github.com/repos/{repo}/releases");
+            releasesResponse = await http.GetAsync($"{GithubApiUrl}/repos/{repo}/releases");
         }
         catch (Exception ex)
         {
@@ -787,7 +787,13 @@ public class InstallerApp : BaseThinClientApp
 
             await EnsureNoConflictingGithubInstall(context, request.Repo, download.Tag, newId);
 
-            return await InstallAppsFromAssembly(assembly, newId);
+            var installResult = await InstallAppsFromAssembly(assembly, newId);
+            // An install under a given id (a registered app, or a kept one installed again) is kept by its caller.
+            if (!installResult.IsError() && newId != baseId)
+            {
+                await AddToSavedPackages(context, request, download.AssetName!, installResult.InstalledAppId);
+            }
+            return installResult;
         }
         catch (Exception ex)
         {
@@ -829,6 +835,11 @@ public class InstallerApp : BaseThinClientApp
     {
         return Task.FromResult(new InstallFromGithubRequest());
     }
+
+    /// <summary>
+    /// Base address of GitHub's REST API that releases are read from; a host may point it elsewhere.
+    /// </summary>
+    public static string GithubApiUrl { get; set; } = "https://api.github.com";
 
     protected virtual HttpClient CreateHttpClient(InstallFromGithubRequest? request)
     {

@@ -1,12 +1,14 @@
 // Stand-in for the MAUI platform heads (Platforms/Android, iOS, MacCatalyst, Windows), which are not
 // here: it starts the client on this machine as a platform does. Its settings (appsettings.json
 // beside it, each overridable by an environment variable such as MELNEVIA_Broker__Port=1884): the
-// broker (the server stand-in's), the port the page is served on (0: a free one) and the file of the
-// phone-book stand-in. preInit points MainHelpers at that broker before MauiProgram.CreateMauiApp
-// registers anything; then the app creates its window, whose page holds the BlazorWebView, and the
-// BlazorWebView stand-in serves it for a browser. The command-line arguments are the app's own, as
+// broker (the server stand-in's), GitHub's API (the GitHub releases stand-in's), the port the page
+// is served on (0: a free one) and the file of the phone-book stand-in. preInit points MainHelpers
+// at that broker and the installer at that API before MauiProgram.CreateMauiApp registers anything;
+// then the app creates its window, whose page holds the BlazorWebView, and the BlazorWebView
+// stand-in serves it for a browser. The command-line arguments are the app's own, as
 // on a desktop: MauiProgram hands them to ConfigureAutostart (e.g. "workflow flow.json"). Without a
 // locale on this machine the app runs in its default culture (en-US), as a device has a user culture.
+using Installer.Client;
 using Melnevia.Chat.Client;
 using Melnevia.Chat.Client.Logic;
 using Melnevia.Chat.Client.Shared;
@@ -25,6 +27,7 @@ var app = MauiProgram.CreateMauiApp(preInit: () =>
     MainHelpers.Url = settings["Broker:Url"] ?? MainHelpers.Url;
     MainHelpers.Port = settings.GetValue("Broker:Port", MainHelpers.Port);
     MainHelpers.UseWebSocket = settings.GetValue("Broker:UseWebSocket", MainHelpers.UseWebSocket);
+    InstallerApp.GithubApiUrl = settings["GitHub:ApiUrl"] ?? InstallerApp.GithubApiUrl;
     if (settings["Contacts:File"] is { } contacts)
         ContactsProvider.File = Path.Combine(AppContext.BaseDirectory, contacts);
     // A device always has a user culture; a machine without a locale (the invariant culture) gets

@@ -13,6 +13,8 @@ using Melnevia.Chat.Client.Logic;
 using Melnevia.Chat.Id;
 using Melnevia.Chat.JSCommon;
 using Melnevia.Chat.Messaging;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -158,6 +160,34 @@ public class WorkflowInstallerTests
         Assert.Equal("INVALID_REPO", result.Code);
         var shown = ctx.Render<InstallationResultControl>(p => p.Add(c => c.Payload, result).Add(c => c.App, form.Instance.App));
         Assert.Contains("INVALID_REPO", shown.Find("div.alert-danger").TextContent);
+    }
+
+    [Fact]
+    public async Task AppFromAReleaseIsInstalledKeptOnTheDeviceAndInstalledAgainAtStart()
+    {
+        await using var broker = await Broker.Start();
+        var (services, runner) = await Client(broker);
+        var manager = services.GetRequiredService<IApplicationManager>();
+        var releases = Directory.CreateTempSubdirectory();
+        var release = Directory.CreateDirectory(Path.Combine(releases.FullName, "owner", "hello", "v1"));
+        CSharpCompilation.Create("HelloApp", [CSharpSyntaxTree.ParseText("public class HelloApp() : Melnevia.Chat.Base.BaseThinClientApp(null) { }")],
+            AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a.Location != "").Select(a => MetadataReference.CreateFromFile(a.Location)),
+            new(OutputKind.DynamicallyLinkedLibrary)).Emit(Path.Combine(release.FullName, "HelloApp.dll"));
+        await using var github = GitHubReleases.Program.CreateApp("--Port=0", "--Releases=" + releases.FullName);
+        await github.StartAsync();
+        InstallerApp.GithubApiUrl = github.Urls.Single();
+
+        var installed = await runner.RunAction<InstallationResult>("Installer.Client.InstallerApp", "InstallFromGithub", new InstallFromGithubRequest { Repo = "owner/hello", Tag = "v1" });
+        var unknown = await runner.RunAction<InstallationResult>("Installer.Client.InstallerApp", "InstallFromGithub", new InstallFromGithubRequest { Repo = "owner/none" });
+        // A restart leaves only what the device keeps.
+        await manager.Uninstall(installed.InstalledAppId);
+        var again = await runner.RunAction<BatchInstallationResult>("Installer.Client.InstallerApp", "InstallUserApplications", null!);
+        releases.Delete(true);
+
+        Assert.Null(installed.Code);
+        Assert.Equal("INSTALL_SUCCESS", Assert.Single(again.InstallationResults).Code);
+        Assert.Equal("HelloApp", manager.GetApplication(installed.InstalledAppId).Name);
+        Assert.Equal("GITHUB_ERROR", unknown.Code);
     }
 
     [Fact]
