@@ -81,10 +81,10 @@ public abstract class BaseApp<TContext>(ITranslator? translator = null)
     }
 
     /// <summary>
-    /// A null argument reaches the action as null. An argument that already is of the first
-    /// declared argument's type (any is, for IPayload) is passed as is; otherwise it is converted to
-    /// that type through JSON. An action with no declared arguments makes First throw, which Run
-    /// then wraps.
+    /// A null argument reaches the action as null. If the first declared argument is IPayload, or
+    /// the argument is of exactly that type, the argument is passed as is; otherwise it is
+    /// converted to that type through JSON. An action with no declared arguments makes First throw,
+    /// which Run then wraps.
     /// </summary>
     private static IPayload? GetPayload(IPayload? argument, ApplicationActionDescription a, IPayload? payload)
     {
@@ -93,7 +93,7 @@ public abstract class BaseApp<TContext>(ITranslator? translator = null)
             var type = a.Arguments.First()
                 .Type;
 
-            if (type.IsInstanceOfType(argument))
+            if (type == typeof(IPayload) || argument.GetType() == type)
             {
                 payload = argument;
             }
