@@ -5,7 +5,7 @@ public static class LogFilePathHelper
     public static string GetLogFilePath()
     {
         var logFolder = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify),
             "Melnevia.Chat.Client", "logs");
 
         // CreateDirectory does nothing if the folder already exists.

@@ -6,7 +6,8 @@
 // at that broker and the installer at that API before MauiProgram.CreateMauiApp registers anything;
 // then the app creates its window, whose page holds the BlazorWebView, and the BlazorWebView
 // stand-in serves it for a browser. The command-line arguments are the app's own, as
-// on a desktop: MauiProgram hands them to ConfigureAutostart (e.g. "workflow flow.json"). Without a
+// on a desktop: MauiProgram hands them to ConfigureAutostart (e.g. "workflow flow.json"), and a
+// melnevia:// link among them goes to the app's UrlHandlerService once a page is open. Without a
 // locale on this machine the app runs in its default culture (en-US), as a device has a user culture.
 using Installer.Client;
 using Melnevia.Chat.Client;
@@ -42,6 +43,11 @@ var window = (Window)application.CreateWindow(new ActivationState(new MauiContex
 var webView = (BlazorWebView)((ContentPage)window.Page!).Content;
 var url = await webView.StartAsync(app.Services, settings.GetValue("WebView:Port", 0));
 Console.WriteLine($"Melnevia is running: open {url} in a browser (Ctrl+C stops it).");
+
+// As a platform hands the app a link it was opened with: once a page is there to listen for it.
+foreach (var link in args.Where(a => a.StartsWith("melnevia://")))
+    while (!await webView.TryDispatchAsync(_ => MauiProgram.UrlHandlerService!.HandleUrl(new Uri(link))))
+        await Task.Delay(500);
 
 var stopped = new TaskCompletionSource();
 Console.CancelKeyPress += (_, e) =>

@@ -30,6 +30,8 @@ public class BlazorWebView : View
 
     public IList<RootComponent> RootComponents { get; } = new List<RootComponent>();
 
+    private SocketWebViewManager? _manager;
+
     public async Task<Uri> StartAsync(IServiceProvider services, int port = 0)
     {
         var hostPage = HostPage ?? throw new InvalidOperationException("HostPage is not set");
@@ -37,7 +39,7 @@ public class BlazorWebView : View
         var folder = Path.Combine(AppContext.BaseDirectory, contentRoot);
         IFileProvider files = Directory.Exists(folder) ? new PhysicalFileProvider(folder) : new NullFileProvider();
 
-        var manager = new SocketWebViewManager(services, SocketWebViewManager.Address(port), files, Path.GetRelativePath(contentRoot, hostPage));
+        var manager = _manager = new SocketWebViewManager(services, SocketWebViewManager.Address(port), files, Path.GetRelativePath(contentRoot, hostPage));
         foreach (var root in RootComponents)
         {
             var parameters = ParameterView.FromDictionary(root.Parameters ?? new Dictionary<string, object?>());
@@ -46,6 +48,10 @@ public class BlazorWebView : View
         manager.Navigate("/");
         return manager.StartUri!;
     }
+
+    /// <summary>Runs workItem with the page's scoped services; false while no page is attached.</summary>
+    public Task<bool> TryDispatchAsync(Action<IServiceProvider> workItem) =>
+        _manager?.TryDispatchAsync(workItem) ?? Task.FromResult(false);
 }
 
 public class RootComponent

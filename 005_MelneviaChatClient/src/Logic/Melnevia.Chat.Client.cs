@@ -59,7 +59,7 @@ public class MauiFileSystem: IDeviceStorage
 #if ANDROID || IOS || MACCATALYST || WINDOWS
         string appDataPath = FileSystem.AppDataDirectory;
 #else
-        string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+        string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify);
 #endif
 
         // Combine with filename to get full path
