@@ -102,6 +102,7 @@ public class ApplicationInstaller : IApplicationInstaller
             ("qU0RvZXegUNXtzMasGdjJ","Melnevia.Chat.Client.Components.Apps.Settings.SettingsApp, Melnevia.Chat.Client.Components, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null"),
             ("CHPZq5PJGInsBVvMRR8cx","Chat.Client.ChatApp, Chat.Client, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null"),
             ("CHPZq5PJGInsBVvMRR8cx","Chat.Server.ChatApp, Chat.Server, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null"),
+            ("RvrZmkJT6Hb29GWS7PL6s","Chat.Client.OrganizationApp, Chat.Client, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null"),
             ("RvrZmkJT6Hb29GWS7PL6s","Chat.Server.OrganizationApp, Chat.Server, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null"),
             ("XHY4raKaSBsW5sTTStfba", "Ixdetia.Client.Plus10App, Ixdetia.Client, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null"),
             ("XHY4raKaSBsW5sTTStfba","Ixdetia.Server.Plus10App, Ixdetia.Server, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null"),

@@ -45,6 +45,7 @@ public class ChatApp : BaseFatClientApp
         AddAction<ListOfConversationsResponse>(ListConversations);
         AddAction<ChatMainResponse>(MelneviaMain);
         AddAction<OpenConversationRequest, ConversationWithCryptResponse>(GetConversation);
+        AddAction<RenameConversationRequest, BasePayload>(RenameConversation);
         // NewText and Send both forward SendChatPayloadRequest unchanged to the client.
         AddAction<SendChatPayloadRequest>(NewText);
         AddAction<IPayload>(NewPayload);
@@ -109,6 +110,12 @@ public class ChatApp : BaseFatClientApp
     public async Task<ConversationWithCryptResponse> GetConversation(IFatClientContext arg, OpenConversationRequest request)
     {
         var data = await arg.Client.Request<ConversationWithCryptResponse>(request);
+        return data;
+    }
+
+    public async Task<BasePayload> RenameConversation(IFatClientContext arg, RenameConversationRequest request)
+    {
+        var data = await arg.Client.Request<BasePayload>(request);
         return data;
     }
 

@@ -25,6 +25,7 @@ public class ChatApp : BaseServerApp
     {
         AddAction<SendChatPayloadRequest>(NewData);
         AddAction<OpenConversationRequest, ConversationWithCryptResponse>(GetConversation);
+        AddAction<RenameConversationRequest, BasePayload>(RenameConversation);
         AddAction<ListOfConversationsRequest, ListOfConversationsResponse>(ListConversations);
         AddAction<LoadConversationRequest, LoadConversationResponse>(LoadConversation);
         AddAction<EntriesPayloadsRequest, EntriesPayloadsResponse>(LoadChatPayloads);
@@ -101,8 +102,9 @@ public class ChatApp : BaseServerApp
         if (ctx.IsNotAuthenticated()) throw new Exception("Not authenticated");
         if (!request.Users.Contains(ctx.MelneviaIdSender)) throw new Exception("Sender is not in conversation");
         // Runs after the sender check, so a single-element list holding only the sender is
-        // rejected here; the count is of list entries, not distinct users.
-        if (request.Users.Count < 2) throw new Exception("Conversation with self not allowed");
+        // rejected here unless a new conversation (a room of one) is asked for; the count is of
+        // list entries, not distinct users.
+        if (request.Users.Count < 2 && !request.CreateNew) throw new Exception("Conversation with self not allowed");
 
         ctx.InitApplicationStorage(ctx.MelneviaIdSender, this.Id);
 
@@ -128,7 +130,8 @@ public class ChatApp : BaseServerApp
         // Both strings are built from ordered user ids joined by spaces, so {B, A} and {A, B}
         // produce the same key "A B" and reopen the same conversation instead of creating a
         // duplicate.
-        var existingChat = allChats.FirstOrDefault(e => e.Users == usersString);
+        // CreateNew always makes a new conversation, even beside one of the same users.
+        var existingChat = request.CreateNew ? null : allChats.FirstOrDefault(e => e.Users == usersString);
 
         Conversation conversation;
         if (existingChat ==  null)
@@ -184,6 +187,18 @@ public class ChatApp : BaseServerApp
         return response;
     }
     
+    public async Task<BasePayload> RenameConversation(IMelneviaServerContext ctx, RenameConversationRequest request)
+    {
+        if (ctx.IsNotAuthenticated()) throw new NotAuthenticated();
+        var listOfMembers = ctx.Repository.Find<ConversationMember>(e => e.ConversationId == request.ConversationId);
+        if (!listOfMembers.Any(e => e.UserId == ctx.MelneviaIdSender)) throw new MelneviaException("Not a member of this conversation");
+
+        var conversation = await ctx.Repository.FindById<Conversation>(request.ConversationId);
+        conversation.Title = request.Title;
+        await ctx.Repository.Update(conversation);
+        return new BasePayload();
+    }
+
     public async Task NewData (IMelneviaServerContext context, SendChatPayloadRequest incomingText)
     {
         if (context.IsNotAuthenticated()) throw new Exception("Not authenticated");

@@ -252,7 +252,7 @@ public class AppsTests
         handler.GetType().GetMethod("SetResult")!.Invoke(handler, [JsonSerializer.Deserialize(json, wrapper, JsonSerializerOptions.Web)]);
     }
 
-    /// <summary>The chat app from 044's AddChat, with the platform's pieces it takes.</summary>
+    /// <summary>The chat app from 044's AddChat (the first app it registers), with the platform's pieces it takes.</summary>
     private static async Task<(IApp<IFatClientContext>, IFatClientContext)> Chat(IServiceCollection services, IClient client, ICrypt crypt)
     {
         services.AddChat();
@@ -275,7 +275,7 @@ public class AppsTests
 
     private static async Task<(IApp<IFatClientContext>, IFatClientContext)> Init(IServiceCollection services, string id, IClient client)
     {
-        var app = (services as IServiceProvider ?? services.BuildServiceProvider()).GetRequiredService<IApp>() as IApp<IFatClientContext>;
+        var app = (services as IServiceProvider ?? services.BuildServiceProvider()).GetServices<IApp>().First() as IApp<IFatClientContext>;
         await app!.Init(id, null!);
         var context = Substitute.For<IFatClientContext>();
         context.User.Returns(new UserReference { Id = "alice" });

@@ -2,6 +2,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Web;
+using Chat.Client;
+using Chat.Model;
 using Link.Client;
 using Link.Model;
 using Melnevia.Chat.Abstraction;
@@ -15,6 +17,7 @@ using Melnevia.Chat.Client.Logic;
 using Melnevia.Chat.Ixdetia;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using NSubstitute;
 using PGP.Model;
 using Profile.Model;
 using Puzzle.Client;
@@ -88,6 +91,35 @@ public class ServerTests
         var recreated = (UserCryptoProfileResponse)await runner.RunAction("PGP.Client.PGPApp", "RecreateUserProfile", new UserCryptoProfileRequest { PublicKey = "key-3" });
         Assert.False(recreated.IsError());
         Assert.Equal("key-3", await ServerKey());
+
+        await scope.ServiceProvider.GetRequiredService<IClientTransport>().Disconnect();
+        await host.StopAsync();
+        Directory.Delete(outbox, true);
+    }
+
+    /// <summary>
+    /// The client organization app, registered beside the chat app by 043 AddChatClientApp, creates
+    /// an organization and two rooms in it: each a new conversation of the user alone, named as
+    /// asked and linked to the organization, which the list then shows. The chat app's keys go unused.
+    /// </summary>
+    [Fact]
+    public async Task OrganizationRoomIsANewConversationOfItsNameLinkedToTheOrganization()
+    {
+        var (host, port, outbox) = await StartServer(("u7", "gil@mail.example", "Gil"));
+        using var _ = host;
+        using var scope = ClientLogicTests.Client(new MemoryDeviceStorage(), port, s => s.AddChatClientApp().AddSingleton(Substitute.For<ICrypt>()));
+        await scope.ServiceProvider.GetRequiredService<ISessionService>().LoadSession();
+        await SignIn(scope.ServiceProvider.GetRequiredService<IClient>(), "gil@mail.example", outbox);
+        await scope.ServiceProvider.GetRequiredService<IApplicationManager>().Init();
+        var runner = scope.ServiceProvider.GetRequiredService<IApplicationRunner>();
+        Task<IPayload> Run(string action, IPayload request) => runner.RunAction("Chat.Client.OrganizationApp", action, request);
+
+        var created = (CreateOrganizationResponse)await Run("CreateOrganization", new CreateOrganizationRequest { Name = " Acme " });
+        await Run("CreateRoom", new CreateOrganizationRoomRequest { OrganizationId = created.Organization.Id!, Name = "Lobby" });
+        await Run("CreateRoom", new CreateOrganizationRoomRequest { OrganizationId = created.Organization.Id!, Name = "Desk" });
+        var organization = Assert.Single(((ListOrganizationsResponse)await Run("ListOrganizations", new ListOrganizationsRequest())).Organizations);
+        Assert.Equal("Acme", organization.Name);
+        Assert.Equal(["Desk", "Lobby"], organization.Rooms.Select(r => r.Name).Order());
 
         await scope.ServiceProvider.GetRequiredService<IClientTransport>().Disconnect();
         await host.StopAsync();

@@ -30,7 +30,7 @@ public class ShellTests
         var apps = ctx.Services.GetRequiredService<IApplicationManager>().GetApplications().Select(a => a.Value)
             .Where(a => !a.IsUtility && a.GetActions().Any(x => x.Name == "MelneviaMain" || x.Arguments.Count == 0))
             .ToList();
-        Assert.Equal(["SettingsApp", "LinkApp", "ProfileApp", "App", "SdkApp"], apps.Select(a => a.GetType().Name));
+        Assert.Equal(["SettingsApp", "LinkApp", "OrganizationApp", "ProfileApp", "App", "SdkApp"], apps.Select(a => a.GetType().Name));
         cut.WaitForAssertion(() => Assert.Equal(apps.Select(a => a.Translator[a.Name]),
             cut.FindAll("#melneviaDesktopMenu .dropdown-item").Select(e => e.TextContent)));
         Assert.Contains("Settings App", cut.Markup);
