@@ -91,6 +91,12 @@ namespace Melnevia.Chat.Crypt
 
 
 
+        internal static byte[] Fingerprint(string publicKey)
+        {
+            using var stream = new MemoryStream(Encoding.UTF8.GetBytes(publicKey));
+            return new PgpPublicKeyRing(PgpUtilities.GetDecoderStream(stream)).GetPublicKey().GetFingerprint();
+        }
+
         public static bool IsValidMnemonic(string mnemonicPhrase)
         {
             return Mnemonikey.IsValidMnemonic(mnemonicPhrase);

@@ -277,19 +277,14 @@ namespace Melnevia.Chat.Crypt
         {
             string userId = sessionService.State().MelneviaUserId;
 
-            //NORMALIZE BEFORE COMPARING
-
             var payload = await context.RunAction("PGP.Client.PGPApp", "GetUserPublicKey", new UserPublicKeyRequest());
             UserPublicKeyResponse? serverProfile = payload as UserPublicKeyResponse;
 
             if (!string.IsNullOrEmpty(serverProfile?.PublicKey))
             {
-                // Armor may arrive with CRLF endings or extra whitespace, so both sides are
-                // normalized before comparing.
-                string normalizedServer = serverProfile.PublicKey.Replace("\r\n", "\n").Trim();
-                string normalizedLocal = publicKey.Replace("\r\n", "\n").Trim();
-
-                if (normalizedServer != normalizedLocal)
+                // The armored text of the same key differs in its certification's time, so the keys'
+                // fingerprints are compared.
+                if (!CryptHelper.Fingerprint(serverProfile.PublicKey).SequenceEqual(CryptHelper.Fingerprint(publicKey)))
                 {
                     throw new MelneviaException("publicKeyMismatch", translator);
                 }

@@ -33,16 +33,12 @@ internal class MelneviaClient : IClient
     {
         var session = await _melneviaUserService.LoadSession();
 
-        // LoadSession hands back an empty session when none is stored, so the user id tells.
-        if (!string.IsNullOrWhiteSpace(session?.MelneviaUserId))
-        {
-            // A stored session raises the status event with IsConnected true, even though the
-            // transport may not be connected yet.
-            await OnConnectionStatusChanged(true);
-            return true;
-        }
-
-        return false;
+        // LoadSession hands back an empty session when none is stored, so the user id tells. The
+        // status event carries it either way, so a sign-out is heard too; a stored session raises
+        // it with IsConnected true, even though the transport may not be connected yet.
+        var signedIn = !string.IsNullOrWhiteSpace(session?.MelneviaUserId);
+        await OnConnectionStatusChanged(signedIn);
+        return signedIn;
     }
 
 

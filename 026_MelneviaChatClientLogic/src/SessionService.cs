@@ -8,6 +8,9 @@ public class SessionService :ISessionService
     private readonly IDeviceStorage _store;
     private readonly IInstanceInfo info;
     SessionInformation _state = null;
+    // A page load reads the session from several places at once; each read and its write-back, and
+    // each SetSession, run one at a time, so none reads the file while another writes it.
+    private readonly SemaphoreSlim _gate = new(1, 1);
     public SessionService(IDeviceStorage store, IInstanceInfo info)
     {
         _store = store;
@@ -19,13 +22,17 @@ public class SessionService :ISessionService
     /// </summary>
     public async Task<SessionInformation?> LoadSession()
     {
-        var result = await _store.Load<SessionInformation>("melnevia-session");
-        if(result != null && result.Expires.HasValue&& result.Expires > DateTime.Now)
+        await _gate.WaitAsync();
+        try
         {
-            return await HandleSessionData(result);
+            var result = await _store.Load<SessionInformation>("melnevia-session");
+            if(result != null && result.Expires.HasValue&& result.Expires > DateTime.Now)
+            {
+                return await HandleSessionData(result);
+            }
+            return await HandleSessionData(null);
         }
-        return await HandleSessionData(null);
-        
+        finally { _gate.Release(); }
     }
 
     public async Task<SessionInformation> SetSession(Abstraction.Payloads.VerifyTokenResponse response)
@@ -38,7 +45,9 @@ public class SessionService :ISessionService
             DisplayName = response?.DisplayName,
         };
 
-        return await HandleSessionData(model);
+        await _gate.WaitAsync();
+        try { return await HandleSessionData(model); }
+        finally { _gate.Release(); }
     }
 
     /// <summary>

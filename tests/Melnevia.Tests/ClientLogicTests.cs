@@ -148,6 +148,13 @@ public class ClientLogicTests
         // Nobody answers this request type.
         await Assert.ThrowsAsync<TimeoutFailure>(() => client.Request<UserCryptoProfileResponse>(new UserCryptoProfileRequest()));
 
+        // Settings' Sign Out empties the session and has the client tell the page so at once.
+        var heard = new List<bool>();
+        client.SignedInStatusChange += status => { heard.Add(status.IsConnected); return Task.CompletedTask; };
+        await services.GetRequiredService<ISessionService>().SetSession(null);
+        Assert.False(await client.Init());
+        Assert.Equal([false], heard);
+
         await services.GetRequiredService<IClientTransport>().Disconnect();
         await server.Disconnect();
         await broker.StopAsync();

@@ -8,6 +8,7 @@ using Melnevia.Chat.Abstraction.Client;
 using Melnevia.Chat.Abstraction.Payloads;
 using Melnevia.Chat.Client;
 using Melnevia.Chat.Client.Components;
+using Melnevia.Chat.Client.Components.Apps.Settings;
 using Melnevia.Chat.Client.Components.Logic;
 using Melnevia.Chat.Client.Logic;
 using Melnevia.Chat.Client.Shared;
@@ -19,6 +20,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Hosting;
+using Org.BouncyCastle.Bcpg.OpenPgp;
 using PGP.Model;
 
 namespace Melnevia.Tests;
@@ -84,12 +86,15 @@ public class ClientStartTests : IDisposable
     }
 
     [Fact]
-    public async Task TheSessionSurvivesARestartInTheAppDataFolder()
+    public async Task TheSessionSurvivesConcurrentLoadsAndARestartInTheAppDataFolder()
     {
-        await StartClient().Services.GetRequiredService<ISessionService>().SetSession(new VerifyTokenResponse
+        var sessions = StartClient().Services.GetRequiredService<ISessionService>();
+        await sessions.SetSession(new VerifyTokenResponse
         {
             LoggedUserId = "tester", AuthToken = "token/tester", Expires = DateTimeOffset.Now.AddDays(1)
         });
+        // A page load reads the session from several places at once.
+        await Task.WhenAll(Enumerable.Range(0, 50).Select(_ => Task.Run(sessions.LoadSession)));
 
         var session = await StartClient().Services.GetRequiredService<ISessionService>().LoadSession();
 
@@ -142,6 +147,39 @@ public class ClientStartTests : IDisposable
         var shared = await friendCrypt.Decrypt<string>(await relayed.Reader.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(10)));
         Assert.Contains("\"TypeName\":\"Installer.Model.InstallFromGithubRequest\"", shared);
         Assert.Contains("\"Repo\":\"octo/tiny\",\"Tag\":\"v1\"", shared);
+        await host.StopAsync();
+    }
+
+    /// <summary>
+    /// Settings' Import Key on the client the head starts, signed in and its keys made and published:
+    /// the user's own recovery phrase recovers the key the server has and is accepted, the server's
+    /// key staying; a phrase of another key is refused.
+    /// </summary>
+    [Fact]
+    public async Task ImportKeyAcceptsTheUsersOwnPhraseAndRefusesAnothers()
+    {
+        var (host, port, outbox) = await ServerTests.StartServer(("tester", "tester@mail.example", "Tester"));
+        using var _ = host;
+        var services = StartClient(port).Services;
+        await services.GetRequiredService<IAutoStart>().SecondInit();
+        await ServerTests.SignIn(services.GetRequiredService<IClient>(), "tester@mail.example", outbox);
+        var runner = services.GetRequiredService<IApplicationRunner>();
+        async Task<string?> ServerKey() => ((UserPublicKeyResponse)await runner.RunAction("PGP.Client.PGPApp", "GetUserPublicKey", new UserPublicKeyRequest())).PublicKey;
+        for (var i = 0; i < 300 && string.IsNullOrEmpty(await ServerKey()); i++)
+            await Task.Delay(100);
+        var published = await ServerKey();
+        const string settings = "Melnevia.Chat.Client.Components.Apps.Settings.SettingsApp";
+        var phrase = ((MelneviaIdentityResponse)await runner.RunAction(settings, "GetIdentity", null)).MnemonicPhrase!;
+        async Task<ImportKeyResponse> Import(string mnemonic) => (ImportKeyResponse)await runner.RunAction(settings, "ImportKey", new ImportKeyRequest { MnemonicPhrase = mnemonic });
+
+        static IEnumerable<object> UserIds(string key) =>
+            new PgpPublicKeyRing(PgpUtilities.GetDecoderStream(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(key)))).GetPublicKey().GetUserIds().Cast<object>();
+
+        var own = await Import(phrase);
+        Assert.True(own.Success, own.Message);
+        Assert.Equal(UserIds(published!), UserIds(own.PublicKey!));
+        Assert.Equal(published, await ServerKey());
+        Assert.False((await Import(CryptHelper.GenerateKeyPair("friend@chat.example").MnemonicPhrase)).Success);
         await host.StopAsync();
     }
 

@@ -64,6 +64,8 @@ namespace Melnevia.Chat.Client.Components.Apps.Settings
         private async Task Signout()
         {
             await this.SessionService.SetSession(null);
+            // The client tells the page (the header, the signed-in parts) from the emptied session.
+            await Client.Init();
             await InvokeAsync(StateHasChanged);
         }
         private async Task SaveSettings()

@@ -280,7 +280,7 @@ public class SettingsApp : BaseThinClientApp, ISettingsApp
                 throw new Exception(translations.Format("userIsNotSet"));
             }
 
-            var userEmail = context.User.Id + "@users.example";
+            var userEmail = context.User.Id + "@chat.example";
             // Recovery runs on a thread-pool thread so the caller is not held up while the keys
             // are derived.
             var recovered = await Task.Run(() =>
