@@ -36,6 +36,7 @@ namespace Melnevia.Chat.Crypt
         private bool Initialized = false;
 
         private string pgpAppId = string.Empty;
+        private bool listening;
         public PgpCryptService(ILocalClientStorageProvider deviceStorageProvider, ISessionService sessionService, IApplicationManager manager, IApplicationRunner applicationRunner)
         {
             this.deviceStorageProvider = deviceStorageProvider;
@@ -172,7 +173,13 @@ namespace Melnevia.Chat.Crypt
 
             pgpAppId = app.Id;
 
-            await ListenForUserChange(client);
+            // Init runs again on each Settings open, with that page's client, and every client hears
+            // each sign-in: the first client given is listened to, once.
+            if (!listening)
+            {
+                listening = true;
+                await ListenForUserChange(client);
+            }
             await EnableCryptIfUserSignedIn(client);
         }
 

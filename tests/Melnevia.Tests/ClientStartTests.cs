@@ -183,6 +183,49 @@ public class ClientStartTests : IDisposable
         await host.StopAsync();
     }
 
+    /// <summary>
+    /// Settings' identity, opened several times while a user is signed in, sets the crypto service up
+    /// again each time; that user signs out and a new user with no key signs in on the same client:
+    /// the key pair its sign-in makes is the one kept on the device and held by the server, so a
+    /// message to that user decrypts.
+    /// </summary>
+    [Fact]
+    public async Task ANewUserAfterSettingsWasOpenedKeepsTheKeyTheServerHolds()
+    {
+        var (host, port, outbox) = await ServerTests.StartServer(("tester", "tester@mail.example", "Tester"), ("newbie", "newbie@mail.example", "Newbie"));
+        using var _ = host;
+        var services = StartClient(port).Services;
+        await services.GetRequiredService<IAutoStart>().SecondInit();
+        var client = services.GetRequiredService<IClient>();
+        var runner = services.GetRequiredService<IApplicationRunner>();
+        const string settings = "Melnevia.Chat.Client.Components.Apps.Settings.SettingsApp";
+        async Task<string?> SignIn(string email)
+        {
+            await ServerTests.SignIn(client, email, outbox);
+            string? key = null;
+            for (var i = 0; i < 300 && string.IsNullOrEmpty(key = ((UserPublicKeyResponse)await runner.RunAction("PGP.Client.PGPApp", "GetUserPublicKey", new UserPublicKeyRequest())).PublicKey); i++)
+                await Task.Delay(100);
+            return key;
+        }
+        await SignIn("tester@mail.example");
+        // Each Settings page opened is a page's scope, with its own client.
+        for (var i = 0; i < 5; i++)
+        {
+            await using var page = services.CreateAsyncScope();
+            await page.ServiceProvider.GetRequiredService<IApplicationRunner>().RunAction(settings, "GetIdentity", null);
+        }
+        // Settings' Sign Out.
+        await services.GetRequiredService<ISessionService>().SetSession(null);
+        await client.Init();
+
+        var published = await SignIn("newbie@mail.example");
+
+        Assert.Equal(published, ((MelneviaIdentityResponse)await runner.RunAction(settings, "GetIdentity", null)).PublicKey);
+        var crypt = services.GetRequiredService<ICrypt>();
+        Assert.Equal("hello newbie", await crypt.Decrypt<string>(await crypt.Encrypt("hello newbie", [published!])));
+        await host.StopAsync();
+    }
+
     /// <summary>The shape of 009's internal SendShareRequest, which the share screen sends.</summary>
     private class SendShare : BasePayload
     {
