@@ -127,10 +127,8 @@ public class ClientStartTests : IDisposable
         var ownCopy = new TaskCompletionSource<string>();
         services.GetRequiredService<IClientTransport>().Subscribe<IncomingChatPayloadRequest>((_, d, _) => Task.FromResult(ownCopy.TrySetResult(d.D.C)));
         await ServerTests.SignIn(services.GetRequiredService<IClient>(), "tester@mail.example", outbox);
-        // The keys are made and published on a task of their own once the sign-in is heard.
         var runner = services.GetRequiredService<IApplicationRunner>();
-        for (var i = 0; i < 300 && string.IsNullOrEmpty(((UserPublicKeyResponse)await runner.RunAction("PGP.Client.PGPApp", "GetUserPublicKey", new UserPublicKeyRequest())).PublicKey); i++)
-            await Task.Delay(100);
+        await PublishedKey(runner);
 
         await runner.RunAction("Chat.Client.ChatApp", "SendMessageToContact",
             new SendMessageToContactRequest { MelneviaId = "friend", MessagePayload = "hello friend" });
@@ -164,10 +162,7 @@ public class ClientStartTests : IDisposable
         await services.GetRequiredService<IAutoStart>().SecondInit();
         await ServerTests.SignIn(services.GetRequiredService<IClient>(), "tester@mail.example", outbox);
         var runner = services.GetRequiredService<IApplicationRunner>();
-        async Task<string?> ServerKey() => ((UserPublicKeyResponse)await runner.RunAction("PGP.Client.PGPApp", "GetUserPublicKey", new UserPublicKeyRequest())).PublicKey;
-        for (var i = 0; i < 300 && string.IsNullOrEmpty(await ServerKey()); i++)
-            await Task.Delay(100);
-        var published = await ServerKey();
+        var published = await PublishedKey(runner);
         const string settings = "Melnevia.Chat.Client.Components.Apps.Settings.SettingsApp";
         var phrase = ((MelneviaIdentityResponse)await runner.RunAction(settings, "GetIdentity", null)).MnemonicPhrase!;
         async Task<ImportKeyResponse> Import(string mnemonic) => (ImportKeyResponse)await runner.RunAction(settings, "ImportKey", new ImportKeyRequest { MnemonicPhrase = mnemonic });
@@ -178,7 +173,7 @@ public class ClientStartTests : IDisposable
         var own = await Import(phrase);
         Assert.True(own.Success, own.Message);
         Assert.Equal(UserIds(published!), UserIds(own.PublicKey!));
-        Assert.Equal(published, await ServerKey());
+        Assert.Equal(published, await PublishedKey(runner));
         Assert.False((await Import(CryptHelper.GenerateKeyPair("friend@chat.example").MnemonicPhrase)).Success);
         await host.StopAsync();
     }
@@ -202,10 +197,7 @@ public class ClientStartTests : IDisposable
         async Task<string?> SignIn(string email)
         {
             await ServerTests.SignIn(client, email, outbox);
-            string? key = null;
-            for (var i = 0; i < 300 && string.IsNullOrEmpty(key = ((UserPublicKeyResponse)await runner.RunAction("PGP.Client.PGPApp", "GetUserPublicKey", new UserPublicKeyRequest())).PublicKey); i++)
-                await Task.Delay(100);
-            return key;
+            return await PublishedKey(runner);
         }
         await SignIn("tester@mail.example");
         // Each Settings page opened is a page's scope, with its own client.
@@ -224,6 +216,18 @@ public class ClientStartTests : IDisposable
         var crypt = services.GetRequiredService<ICrypt>();
         Assert.Equal("hello newbie", await crypt.Decrypt<string>(await crypt.Encrypt("hello newbie", [published!])));
         await host.StopAsync();
+    }
+
+    /// <summary>
+    /// The key the server holds for the signed-in user, waited for: the keys are made and published
+    /// on a task of their own once the sign-in is heard.
+    /// </summary>
+    private static async Task<string?> PublishedKey(IApplicationRunner runner)
+    {
+        string? key = null;
+        for (var i = 0; i < 300 && string.IsNullOrEmpty(key = ((UserPublicKeyResponse)await runner.RunAction("PGP.Client.PGPApp", "GetUserPublicKey", new UserPublicKeyRequest())).PublicKey); i++)
+            await Task.Delay(100);
+        return key;
     }
 
     /// <summary>The shape of 009's internal SendShareRequest, which the share screen sends.</summary>
