@@ -146,6 +146,8 @@ namespace Installer.Server
 
         private Task<GetWebAppsResponse> GetWebApps(IMelneviaServerContext ctx, GetWebAppsRequest req)
         {
+            if (ctx.IsNotAuthenticated())
+                return Task.FromResult(new GetWebAppsResponse().WithError(Translator, req, "NotAuthenticated"));
             var registrations = ctx.Repository.Find<AppRegistrationEntity>(
                 app => app.Status == RegistrationStatus.Approved
                        && app.WebEnabled

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using System.Web;
 using Chat.Client;
 using Chat.Model;
+using Installer.Model;
 using Link.Client;
 using Link.Model;
 using Melnevia.Chat.Abstraction;
@@ -41,6 +42,8 @@ public class ServerTests
         var client = scope.ServiceProvider.GetRequiredService<IClient>();
         var session = scope.ServiceProvider.GetRequiredService<ISessionService>();
         await session.LoadSession();
+        // Signed out, the web apps with their repository tokens are refused.
+        Assert.Equal("NotAuthenticated", (await client.Request<GetWebAppsResponse>(new GetWebAppsRequest())).Code);
 
         var signIn = await client.Request<SignInResponse>(new SignInRequest { Email = "ann@mail.example" });
         Assert.Equal(SignInResponse.Status.OK, signIn.State);
