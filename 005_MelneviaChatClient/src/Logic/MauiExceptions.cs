@@ -39,6 +39,6 @@ public static class MauiExceptions
             UnhandledException?.Invoke(sender, new UnhandledExceptionEventArgs(exception ?? new Exception("Unknown exception"), true));
         };
 
-        AppDomain.CurrentDomain.UnhandledException += (sender, e) => UnhandledException?.Invoke(sender, new UnhandledExceptionEventArgs(e, true));
+        AppDomain.CurrentDomain.UnhandledException += (sender, e) => UnhandledException?.Invoke(sender, new UnhandledExceptionEventArgs(e.ExceptionObject, true));
     }
 }
