@@ -114,10 +114,10 @@ public class UrlHandlerService
     }
 
     /// <summary>
-    /// The token is Base64 of its UTF-8 bytes, not URL-escaped. Characters such as '+' and '/' can
-    /// appear in the query value.
+    /// The token is Base64 of its UTF-8 bytes, then URL-escaped. Characters such as '+' and '/' are
+    /// percent-encoded in the query value.
     /// </summary>
-    public string GenerateEmailRedirectTokenUrl(string token) => "https://auth.chatapp.example/?token=" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(token));
+    public string GenerateEmailRedirectTokenUrl(string token) => "https://auth.chatapp.example/?token=" + Uri.EscapeDataString(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(token)));
 
     /// <summary>
     /// Builds a link whose single "q" parameter is Base64 of a key=value list. "a" and "c" are
