@@ -17,7 +17,7 @@ namespace Melnevia.Chat.Client.Components.App
     /// function launcher, and the central results panel with input/actions. Shows new results
     /// raised by the launcher in the results panel.
     /// </summary>
-    public class AppControl : AppControlBase
+    public partial class AppControl : AppControlBase
     {
         /// <summary>
         /// Builds the tree by hand, so sequence numbers must stay unique and fixed per call site;
