@@ -18,7 +18,7 @@ namespace Melnevia.Chat.Client.Components.App
     /// between results. Manages the current visible result, renders the breadcrumb trail of
     /// results, and renders the current result through <see cref="DynamicUserControl"/>.
     /// </summary>
-    public class AppResults : ComponentBase, IFrame
+    public partial class AppResults : ComponentBase, IFrame
     {
         /// <summary>
         /// Renders nothing when there are no results, not even the placeholder.
