@@ -86,7 +86,7 @@ namespace Melnevia.Chat.Client.Components.Apps.Settings
         private async Task<string> GetDisplayName()
         {
             var s = await SessionService.LoadSession();
-            string? signInEmail = Payload.Settings.LastEmail;
+            string? signInEmail = Payload.Settings?.LastEmail;
             var brackted = string.IsNullOrEmpty(signInEmail) ? "" : " <" + signInEmail + ">";
             var displayNameAndAccount = $"{s.DisplayName}{brackted} ({s.MelneviaUserId})";
             return displayNameAndAccount;
