@@ -17,7 +17,7 @@ namespace Melnevia.Chat.Client.Components.Apps.Share;
 /// Shows the shared payload above the user's contacts. Each contact gets a Send button that shares
 /// the payload with that contact alone.
 /// </summary>
-public class ShareRequestControl : BasePayloadControlFatClient<ShareRequest, ShareApp>
+public partial class ShareRequestControl : BasePayloadControlFatClient<ShareRequest, ShareApp>
 {
 
     protected override async Task OnInitializedAsync()
