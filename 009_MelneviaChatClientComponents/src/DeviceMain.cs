@@ -6,7 +6,7 @@ namespace Melnevia.Chat.Client.Components;
 /// <summary>
 /// Thin wrapper that renders Main with no parameters.
 /// </summary>
-public class DeviceMain : ComponentBase
+public partial class DeviceMain : ComponentBase
 {
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
