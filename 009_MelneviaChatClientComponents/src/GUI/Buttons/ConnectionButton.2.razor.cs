@@ -60,7 +60,10 @@ public partial class ConnectionButton : ComponentBase
         if (SignedIn)
         {
             var session = SessionService.State();
-            DisplayName = session.DisplayName;
+            if (session != null)
+            {
+                DisplayName = session.DisplayName;
+            }
         }
     }
     private async Task ClientOnSignedInStatusChange(MelneviaConnectionStatus arg)
