@@ -89,6 +89,7 @@ public partial class SignInControl : ComponentBase
             if (await ApplicationRunner.GetContext<SettingsApp>() is not IThinClientContext c)
             {
                 Error = Translator["signInControlSettingsContextUnavailable"];
+                DialogService.EndAction();
                 return;
             }
             var s = await SettingsService.Get(c);
@@ -107,8 +108,8 @@ public partial class SignInControl : ComponentBase
             Error = ex.ToString();
         }
 
-        // EndAction runs after the try and catch, so it also runs on the early return and after an
-        // exception, pairing every StartAction.
+        // EndAction runs after the try and catch, so it also runs after an exception; the early
+        // return ends the action itself, pairing every StartAction.
         DialogService.EndAction();
     }
 
