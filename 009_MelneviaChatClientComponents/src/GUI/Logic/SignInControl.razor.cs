@@ -127,6 +127,7 @@ namespace Melnevia.Chat.Client.Components.GUI.Logic
                 if (contextAccount is not IThinClientContext context)
                 {
                     Error = Translator["signInControlSettingsContextUnavailable"];
+                    DialogService.EndAction();
                     return;
                 }
 
