@@ -255,12 +255,24 @@ public class GoogleSignInButton : ComponentBase, IDisposable
             builder.AddMarkupContent(4, GoogleLogoMarkup);
             builder.AddContent(5, Translator["signInControlContinueWithGoogle"]);
             builder.CloseElement();
+            AddError(builder);
             return;
         }
 
         builder.OpenElement(6, "div");
         builder.AddAttribute(7, "id", _buttonId);
         builder.AddAttribute(8, "class", "d-flex justify-content-center");
+        builder.CloseElement();
+        AddError(builder);
+    }
+
+    private void AddError(RenderTreeBuilder builder)
+    {
+        if (string.IsNullOrEmpty(_error))
+            return;
+        builder.OpenElement(9, "div");
+        builder.AddAttribute(10, "class", "text-danger small mt-2");
+        builder.AddContent(11, _error);
         builder.CloseElement();
     }
 }
