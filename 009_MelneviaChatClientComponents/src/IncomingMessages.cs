@@ -10,7 +10,7 @@ using Melnevia.Chat.Client.Controls;
 
 namespace Melnevia.Chat.Client.Components;
 
-public class IncomingMessages : ComponentBase
+public class IncomingMessages : ComponentBase, IDisposable
 {
     [Parameter] public string ChatId { get; set; } = null;
     IPayload Data { get; set; } = null;
@@ -60,7 +60,7 @@ public class IncomingMessages : ComponentBase
             __builder.AddAttribute(17, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
                 __builder2.OpenComponent<DynamicUserControl>(18);
                 __builder2.AddComponentParameter(19, "Data", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Data));
-                __builder2.AddComponentParameter(20, "ChatId", "ChatId");
+                __builder2.AddComponentParameter(20, "ChatId", ChatId);
                 __builder2.CloseComponent();
             }));
             __builder.CloseComponent();
@@ -72,12 +72,20 @@ public class IncomingMessages : ComponentBase
         Transport.IncomingMessage += OnIncomingMessage;
     }
 
+    public void Dispose()
+    {
+        Transport.IncomingMessage -= OnIncomingMessage;
+    }
+
     private async Task OnIncomingMessage(IPayload arg)
     {
-        PrepareNiceMessage(arg);
-        // The event may fire outside the renderer's context, so the re-render goes through
-        // InvokeAsync.
-        await InvokeAsync(StateHasChanged);
+        // The event may fire outside the renderer's context, so the list update and re-render go
+        // through InvokeAsync.
+        await InvokeAsync(() =>
+        {
+            PrepareNiceMessage(arg);
+            StateHasChanged();
+        });
     }
 
     private void PrepareNiceMessage(IPayload arg)

@@ -7,7 +7,7 @@ using Melnevia.Chat.Client.Controls;
 
 namespace Melnevia.Chat.Client.Components;
 
-public partial class IncomingMessages
+public partial class IncomingMessages : IDisposable
 {
     [Inject] IApplicationManager ApplicationManager { get; set; }
     [Inject] IClientTransport Transport { get; set; }
@@ -21,12 +21,20 @@ public partial class IncomingMessages
         Transport.IncomingMessage += OnIncomingMessage;
     }
 
+    public void Dispose()
+    {
+        Transport.IncomingMessage -= OnIncomingMessage;
+    }
+
     private async Task OnIncomingMessage(IPayload arg)
     {
-        PrepareNiceMessage(arg);
-        // The transport event can fire off the render context, so the re-render goes through
-        // InvokeAsync.
-        await InvokeAsync(StateHasChanged);
+        // The transport event can fire off the render context, so the list update and re-render go
+        // through InvokeAsync.
+        await InvokeAsync(() =>
+        {
+            PrepareNiceMessage(arg);
+            StateHasChanged();
+        });
     }
 
     void PrepareNiceMessage(IPayload arg)
