@@ -47,8 +47,8 @@ public class App : ComponentBase
     }
 
     /// <summary>
-    /// Runs on every parameter change, so a new id reloads the target; a failed lookup leaves the
-    /// previous Target in place.
+    /// Runs on every parameter change, so a new id reloads the target; a failed lookup clears the
+    /// previous Target.
     /// </summary>
     protected override async Task OnParametersSetAsync()
     {
@@ -58,6 +58,7 @@ public class App : ComponentBase
         }
         catch (Exception e)
         {
+            Target = null;
             Error = e.Message;
         }
     }
