@@ -59,6 +59,7 @@ public partial class App : ComponentBase
         catch (Exception e)
         {
             // Only the exception message is kept. It is shown in place of the control.
+            this.Target = null;
             this.Error = e.Message;
         }
     }
