@@ -10,7 +10,7 @@ namespace Melnevia.Chat.Client.Components;
 /// <summary>
 /// Toolbar for public pages: a home button, plus a tester link only in debug instances.
 /// </summary>
-public class PublicToolBarControl : ComponentBase
+public partial class PublicToolBarControl : ComponentBase
 {
     [Inject] private IInstanceInfo InstanceInfo { get; set; } = null!;
     [Inject] private IAutoStart MelneviaClientAutoStart { get; set; } = null!;
