@@ -6,7 +6,7 @@ namespace Melnevia.Chat.Client.Components;
 /// <summary>
 /// Empty holder for the shared using directives; it has no runtime role.
 /// </summary>
-public class _Imports
+public partial class _Imports
 {
     protected void Execute()
     {
