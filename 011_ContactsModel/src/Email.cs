@@ -20,6 +20,6 @@ public class Email : BaseContactDetail<string>
 
     public override int GetHashCode()
     {
-        return Data.GetHashCode();
+        return StringComparer.InvariantCultureIgnoreCase.GetHashCode(Data);
     }
 }
