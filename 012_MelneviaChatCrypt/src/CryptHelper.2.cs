@@ -227,6 +227,8 @@ public class CryptHelper
                     using var literalStream = literalData.GetInputStream();
                     using var data = new MemoryStream();
                     Streams.PipeAll(literalStream, data);
+                    if (!encryptedData1.IsIntegrityProtected() || !encryptedData1.Verify())
+                        throw new Exception("Message integrity check failed");
                     return Encoding.UTF8.GetString(data.ToArray());
                 }
             }
@@ -241,6 +243,8 @@ public class CryptHelper
                 using var literalStream2 = data2.GetInputStream();
                 using var data3 = new MemoryStream();
                 Streams.PipeAll(literalStream2, data3);
+                if (!encryptedData1.IsIntegrityProtected() || !encryptedData1.Verify())
+                    throw new Exception("Message integrity check failed");
                 return Encoding.UTF8.GetString(data3.ToArray());
             }
 
