@@ -341,6 +341,8 @@ namespace Melnevia.Chat.Crypt
                         using var out2 = literalDecompressed.GetInputStream();
                         using var memBuff = new MemoryStream();
                         Streams.PipeAll(out2, memBuff);
+                        if (!encData.IsIntegrityProtected() || !encData.Verify())
+                            throw new MelneviaException("INTEGRITY_CHECK_FAILED");
                         return Encoding.UTF8.GetString(memBuff.ToArray());
                     }
                 }
@@ -357,6 +359,8 @@ namespace Melnevia.Chat.Crypt
                     using var output = literalData.GetInputStream();
                     using var memoryBuffer = new MemoryStream();
                     Streams.PipeAll(output, memoryBuffer);
+                    if (!encData.IsIntegrityProtected() || !encData.Verify())
+                        throw new MelneviaException("INTEGRITY_CHECK_FAILED");
                     return Encoding.UTF8.GetString(memoryBuffer.ToArray());
                 }
 
