@@ -72,7 +72,7 @@ public class PgpCryptService : ICrypt
             };
 
             var result = await _userStorage.Store(_userKeys);
-            if (result.IsError() && result.Code == "notAuthenticated")
+            if (result.IsError())
             {
                 throw new MelneviaException("failedToInitializeCryptography", translator);
             }
