@@ -69,6 +69,10 @@ namespace Melnevia.Chat.Crypt
             {
                 //check if user has published his public key
                 var userProfileResponse = await applicationRunner.RunAction<PGP.Client.PGPApp>("GetUserPublicKey", new UserPublicKeyRequest());
+                if (userProfileResponse is not UserPublicKeyResponse publicKeyResponse || publicKeyResponse.IsError())
+                {
+                    throw new MelneviaException("failedToInitializeCryptography", translator);
+                }
                 
                 
 
@@ -86,11 +90,11 @@ namespace Melnevia.Chat.Crypt
                     Id = "user-crypt-data"
                 };
 
-                // Keys are stored locally before the public key is published. Only a
-                // notAuthenticated error aborts; other store errors continue.
+                // Keys are stored locally before the public key is published. Any store error
+                // aborts, so no key is published that the device does not keep.
                 var storeResult = await GetStorage(userId).Store(_userKeys);
 
-                if (storeResult.IsError() && storeResult.Code == "notAuthenticated")
+                if (storeResult.IsError())
                 {
                     throw new MelneviaException("failedToInitializeCryptography", translator);
                 }
