@@ -74,6 +74,7 @@ namespace Melnevia.Chat.Logic.Common
                 if (string.IsNullOrEmpty(appId))
                 {
                     var id = IdProvider.Get();
+                    appId = id;
                     // Formatted as a ready-to-paste tuple entry with a leading comma, so it can be
                     // appended to the list in UserApplicationsList as it stands.
                     l = $",(\"{id}\",\"{appType}\")";
