@@ -74,6 +74,7 @@ public class ApplicationInstaller : IApplicationInstaller
                 // copy into the list below.
                 var lol = $",(\"{guid}\",\"{appType}\")";
                 _logger.LogError($"App not found {appType} {guid} {lol}");
+                id = guid.ToString();
             }
             // Client and server types share one identifier, so loading both halves of a module in
             // one process throws here.

@@ -139,6 +139,8 @@ public class CoreTests
         Assert.IsType<PGP.Client.PGPApp>(Assert.Single(apps, a => a.Key == "Ua4mZN7dhsZVFgnPb4kIy").Value);
         // Client and server halves share one id, so the same half twice is refused.
         Assert.Throws<MelneviaException>(() => installer.Install([new PGP.Client.PGPApp(), new PGP.Client.PGPApp()]));
+        // An app the table doesn't list is installed under a new id.
+        Assert.IsType<EchoApp>(Assert.Single(installer.Install([new EchoApp()])).Value);
     }
 
     [Fact]
