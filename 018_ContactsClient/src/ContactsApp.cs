@@ -164,7 +164,7 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
         _logger.LogInformation("Reading contacts from device is allowed for user {UserId}", arg1.User?.Id ?? "unknown");
 
         _logger.LogInformation("Getting contacts from device provider for user {UserId}", arg1.User?.Id ?? "unknown");
-        var contacts = await _contactsProvider.GetAllContacts();
+        var contacts = await _contactsProvider.GetAllContacts() ?? new();
         _logger.LogInformation("Got {Count} contacts from device provider for user {UserId}", contacts.Count, arg1.User?.Id ?? "unknown");
 
         return new DeviceContactsListResponse() { D = contacts };
@@ -185,7 +185,7 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
         }
 
         _logger.LogInformation("Fetching contacts from device provider for user {UserId}", arg1.User?.Id ?? "unknown");
-        var contacts = await _contactsProvider.GetAllContacts();
+        var contacts = await _contactsProvider.GetAllContacts() ?? new();
         _logger.LogInformation("Fetched {Count} contacts from device provider for user {UserId}", contacts.Count, arg1.User?.Id ?? "unknown");
 
         return new DeviceContactsListResponse() { D = contacts };
