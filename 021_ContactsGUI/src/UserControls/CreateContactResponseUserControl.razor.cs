@@ -14,7 +14,7 @@ namespace Contacts.GUI.UserControls;
 /// A form that names a new contact by editing Payload.D in place. Payload and D must both be
 /// non-null before the first render.
 /// </summary>
-public class CreateContactResponseUserControl : BasePayloadControlFatClient<CreateContactResponse, Client.ContactsApp>
+public partial class CreateContactResponseUserControl : BasePayloadControlFatClient<CreateContactResponse, Client.ContactsApp>
 {
     [Inject]
     private ITranslator<Client.T> Translator { get; set; } = null!;
