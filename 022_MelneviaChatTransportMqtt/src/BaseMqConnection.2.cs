@@ -126,8 +126,9 @@ public abstract partial class  BaseMqConnection : IConnection
         if (arg.Exception != null)
             _logger.LogError(arg.Exception, "Disconnected from MQTT broker");
         
+        var statusChange = SetStatus(new ConnectionStatus { State = State.Disconnected }, arg.Exception);
         if (ConnectionStatusChange != null)
-            await ConnectionStatusChange(SetStatus(new ConnectionStatus { State = State.Disconnected }, arg.Exception));
+            await ConnectionStatusChange(statusChange);
     }
 
     private async Task MqttClientOnConnectedAsync(MqttClientConnectedEventArgs arg)
@@ -169,10 +170,12 @@ public abstract partial class  BaseMqConnection : IConnection
         }
         else
         {
+            var tlsOptions = TlsOptions(_logger);
+            tlsOptions.UseTls = _config.Tls;
             optionsBuilder
                 .WithTimeout(TimeSpan.FromSeconds(10))
                 .WithTcpServer(_config.Server, _config.Port)
-                .WithTlsOptions(TlsOptions(_logger));
+                .WithTlsOptions(tlsOptions);
         }
         
         optionsBuilder.WithClientId(id);
@@ -285,9 +288,8 @@ public abstract partial class  BaseMqConnection : IConnection
         // throw SemaphoreFullException inside the message handler.
         var semaphore = new SemaphoreSlim(0, 1);
         T? result = default;
-        // This handler is added on every request and never removed. It stays attached after the
-        // request ends, and the captured semaphore and result stay reachable with it.
-        _mqttClient.ApplicationMessageReceivedAsync += args =>
+        // This handler is added for this request and removed once the publish and wait end.
+        Func<MqttApplicationMessageReceivedEventArgs, Task> handler = args =>
         {
             if (args.ApplicationMessage.Topic != responseTopic) return Task.CompletedTask;
 
@@ -299,11 +301,20 @@ public abstract partial class  BaseMqConnection : IConnection
             semaphore.Release();
             return Task.CompletedTask;
         };
+        _mqttClient.ApplicationMessageReceivedAsync += handler;
         var applicationMessage = BuildMessage(payload, publishTopic, payloadData, responseTopic);
-        await _mqttClient.PublishAsync(applicationMessage, CancellationToken.None);
-        // The reply must arrive within 10 seconds. The response topic is unsubscribed whether the
-        // wait succeeded or timed out.
-        bool waiting = await semaphore.WaitAsync(TimeSpan.FromSeconds(10));
+        bool waiting;
+        try
+        {
+            await _mqttClient.PublishAsync(applicationMessage, CancellationToken.None);
+            // The reply must arrive within 10 seconds. The response topic is unsubscribed whether the
+            // wait succeeded or timed out.
+            waiting = await semaphore.WaitAsync(TimeSpan.FromSeconds(10));
+        }
+        finally
+        {
+            _mqttClient.ApplicationMessageReceivedAsync -= handler;
+        }
         await _mqttClient.UnsubscribeAsync(responseTopic);
         if (!waiting)
         {
