@@ -195,7 +195,7 @@ public abstract partial class BaseMqConnection : IConnection
 
         // Every incoming message passes through this handler as well as the main one. Only the
         // exact reply topic is taken, and the cast assumes the reply carries a T.
-        _mqttClient.ApplicationMessageReceivedAsync += args =>
+        Func<MqttApplicationMessageReceivedEventArgs, Task> handler = args =>
         {
             if (args.ApplicationMessage.Topic != responseTopic) return Task.CompletedTask;
 
@@ -205,12 +205,15 @@ public abstract partial class BaseMqConnection : IConnection
             semaphore.Release();
             return Task.CompletedTask;
         };
+        _mqttClient.ApplicationMessageReceivedAsync += handler;
 
         var message = BuildMessage(payload, publishTopic, payloadData, responseTopic);
         await _mqttClient.PublishAsync(message);
         // Waits at most 10 seconds. The reply topic is unsubscribed whether or not a reply came,
         // before the timeout is reported.
         var waiting = await semaphore.WaitAsync(TimeSpan.FromSeconds(10));
+        _mqttClient.ApplicationMessageReceivedAsync -= handler;
+        semaphore.Dispose();
         await _mqttClient.UnsubscribeAsync(responseTopic);
         
         if (!waiting)
@@ -356,8 +359,10 @@ public abstract partial class BaseMqConnection : IConnection
         {
             // TLS options apply only to the TCP path; for WebSockets the ws/wss scheme chooses
             // encryption.
+            var tlsOptions = TlsOptions(_logger);
+            tlsOptions.UseTls = _config.Tls;
             optionsBuilder.WithTcpServer(_config.Server, _config.Port)
-                .WithTlsOptions(TlsOptions(_logger));
+                .WithTlsOptions(tlsOptions);
         }
         optionsBuilder.WithClientId(id);
         // Credentials are sent only when a username is set.

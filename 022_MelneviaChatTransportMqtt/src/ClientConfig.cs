@@ -20,7 +20,7 @@ public class ClientConfig
     public bool WebSocket { get; set; }
 
     /// <summary>
-    /// wss instead of ws on the WebSocket path.
+    /// wss instead of ws on the WebSocket path, TLS on the TCP path.
     /// </summary>
     public bool Tls { get; set; }
 
