@@ -143,6 +143,8 @@ public class ArgumentCreator : IPocoCreator
         // syntax tree is added.
         if (addInheritanceType == null || string.IsNullOrWhiteSpace(typeName))
             return string.Empty;
+        if (!SyntaxFacts.IsValidIdentifier(typeName))
+            throw new ArgumentException($"Invalid type name '{typeName}'. The schema title must be a valid C# identifier.");
         return $@"
 namespace {classNameSpace}
 {{
