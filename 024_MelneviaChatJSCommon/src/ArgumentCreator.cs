@@ -55,11 +55,12 @@ public class ArgumentCreator :  IPocoCreator
 
         // Generate C# class definition
         string csharpCode = lGenerator.GenerateFile();
-        // These are used only for the fallback name when the schema has no title.
+        // These confirm the resolved root name and supply a fallback name.
         var generatedTypes = lGenerator.GenerateTypes();
 
-        // Extract the title (used as class name)
-        string? typeName = schema.Title ?? generatedTypes.FirstOrDefault()?.TypeName;
+        // Resolve the class name the generator emits for the root schema
+        string rootTypeName = lSettings.TypeNameGenerator.Generate(schema, string.Empty, Enumerable.Empty<string>());
+        string? typeName = generatedTypes.Select(t => t.TypeName).FirstOrDefault(n => n == rootTypeName) ?? generatedTypes.FirstOrDefault()?.TypeName;
 
         Type generatedType = null;
 
@@ -94,8 +95,7 @@ public class ArgumentCreator :  IPocoCreator
             using (MemoryStream ms = CreateMemoryStream(assemblyName, references, syntaxTrees))
             {
                 ms.Seek(0, SeekOrigin.Begin);
-                // Matching is by simple name only. If the title differs from the class name the
-                // generator emits, no type matches, and null is returned without an exception.
+                // Matching is by simple name only, the name the generator gave the root class.
                 generatedType = Assembly.Load(ms.ToArray()).GetTypes().FirstOrDefault(t => t.Name == typeName);
             }
         }
