@@ -49,9 +49,9 @@ namespace Melnevia.Chat.Client.Logic
 
             var data = res as GetPublicLinkResponse;
 
-            // A missing or wrongly typed reply and any action other than Load are both rejected
+            // A missing or wrongly typed reply and any action other than LoadAndShow are both rejected
             // before the data is read.
-            if (data == null || data.Action != MelneviaAction.Load)
+            if (data == null || data.Action != MelneviaAction.LoadAndShow)
             {
                 throw new Exception($"Link with id {id} does not contain load and show action");
             }
