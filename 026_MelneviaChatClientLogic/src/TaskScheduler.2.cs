@@ -16,6 +16,7 @@ public partial class TaskScheduler : ITaskScheduler
     private readonly ILogger<TaskScheduler> logger;
 
     private readonly List<Schedule> schedules = new List<Schedule>();
+    private readonly List<Timer> timers = new List<Timer>();
     public TaskScheduler(IApplicationManager applicationManager, ILogger<TaskScheduler> logger)
     {
         this.applicationManager = applicationManager;
@@ -27,7 +28,7 @@ public partial class TaskScheduler : ITaskScheduler
     /// </summary>
     public async Task EnableApplicationTask<TApp>(string actionName, int intervalMiliseconds) where TApp : IApp
     {
-        var app = await applicationManager.GetApplication<IApp>();
+        var app = await applicationManager.GetApplication<TApp>();
         // One schedule per app id and action name. A repeated call only logs a warning, so the
         // first interval stays in effect.
         if (schedules.Any(s => s.AppId == app.Id && s.ActionName == actionName))
@@ -40,6 +41,6 @@ public partial class TaskScheduler : ITaskScheduler
 
         // Due time 0 runs the action straight away, then every intervalMiliseconds milliseconds.
         // For example, 5000 gives runs at 0 s, 5 s, 10 s and so on.
-        new Timer(RunAction, schedule, 0, intervalMiliseconds);
+        timers.Add(new Timer(RunAction, schedule, 0, intervalMiliseconds));
     }
 }
