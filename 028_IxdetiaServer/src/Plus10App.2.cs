@@ -89,6 +89,13 @@ public class Plus10App : BaseServerApp
 
     public async Task AddInvitations(IMelneviaServerContext ctx, Plus10AddInvitations addInvitationRequest)
     {
+        if (ctx.IsNotAuthenticated())
+            return;
+        var senderId = ctx.MelneviaIdSender;
+        if (addInvitationRequest.TargetMelneviaUserId != senderId || addInvitationRequest.TotalNumber > 10)
+            return;
+        if (ctx.Repository.Find<Plus10Invitation>(i => i.InvitationOwner == senderId).Count > 0)
+            return;
         while (addInvitationRequest.TotalNumber > 0)
         {
             await ctx.Repository.Insert(new Plus10Invitation
