@@ -101,6 +101,11 @@ public class Plus10App(IMelneviaUserService userService, ITranslator<Translation
     public async Task AddInvitations(IMelneviaServerContext ctx,
         Plus10AddInvitations addInvitationRequest)
     {
+        if (ctx.IsNotAuthenticated() || addInvitationRequest.TargetMelneviaUserId != ctx.MelneviaIdSender)
+        {
+            return;
+        }
+
         while (addInvitationRequest.TotalNumber > 0)
         {
             await ctx.Repository.Insert(new Plus10Invitation
