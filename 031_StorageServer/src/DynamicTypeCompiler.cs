@@ -13,7 +13,7 @@ public class DynamicTypeCompiler(IPocoCreator pocoCreator)
 
     public async Task<Type?> GetOrCompile(string appId, string? nameSapce, string typeName, string jsonSchema)
     {
-        var cacheKey = $"{appId}::{typeName}";
+        var cacheKey = $"{appId}::{typeName}::{jsonSchema}";
         if (_cache.TryGetValue(cacheKey, out var cached))
             return cached;
 
