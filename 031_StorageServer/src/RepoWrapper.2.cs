@@ -88,6 +88,8 @@ public class RepoWrapper<TE> where TE : IEntity
         var generalizedClassTye = genericClassType.MakeGenericType(typeof(TE));
         var mi = generalizedClassTye.GetMethod(nameof(Delete)) as MethodInfo; ;
         var typeToRemove = _typeResolver.Resolve(arg.TypeName);
+        if (typeToRemove == null)
+            throw new MelneviaException("Repository " + arg.TypeName + " not found. (Failed to resolve type.)");
         var genericMethod = mi.MakeGenericMethod(typeToRemove);
 
         var t = genericMethod.Invoke(this, [arg.Id]) as Task;
