@@ -74,6 +74,10 @@ public class RepoWrapper<TE>(IBaseRepository<TE> repository, ITypeResolver typeR
     {
         var method = typeof(RepoWrapper<>).MakeGenericType(typeof(TE)).GetMethod("Delete");
         var customType = typeResolver.Resolve(arg.TypeName);
+        if (customType == null)
+        {
+            throw new MelneviaException("Repository " + arg.TypeName + " not found. (Failed to resolve type.)");
+        }
         var genericMethod = method.MakeGenericMethod([customType]);
         await ((genericMethod.Invoke(this, [arg.Id])) as Task)!;
     }
