@@ -143,6 +143,7 @@ public class StorageApp : BaseServerApp
                 var appid = TryReadApplicationId(arg2) ?? string.Empty;
                 var registryType = ResolveAllowedType<StoreInStoreResult>(appid, arg2.TypeName, arg2, out var typeError);
                 if (typeError != null) return typeError;
+                knownType = registryType;
                 var extradata = RepoWrapper<IUserEntity>.ExtractData(arg2.TypeName, arg2, registryType);
                 userEntity = extradata as IUserEntity;
             }
