@@ -45,7 +45,10 @@ public class MongoLogger : ILogger
     public IDisposable BeginScope<TState>(TState state)
     {
         string? s = state.ToString();
-        _scopes.Add(s);
+        lock (_scopes)
+        {
+            _scopes.Add(s);
+        }
         return new ScopeDisposer(_scopes, s);
     }
 
@@ -62,7 +65,10 @@ public class MongoLogger : ILogger
 
         public void Dispose()
         {
-            _scopes.Remove(_scope);
+            lock (_scopes)
+            {
+                _scopes.Remove(_scope);
+            }
         }
     }
 }
