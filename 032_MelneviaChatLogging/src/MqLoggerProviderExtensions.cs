@@ -19,7 +19,7 @@ public class MqLogger : ILogger
 {
     private string category;
     private MqLoggerProvider mqLoggerProvider;
-    private readonly List<string> _scopes = new();
+    private readonly AsyncLocal<List<string?>> _scopes = new();
 
     public MqLogger(MqLoggerProvider mqLoggerProvider, string categoryName)
     {
@@ -36,6 +36,7 @@ public class MqLogger : ILogger
             // sets it, or after Dispose clears it, messages are dropped.
             if (_transport != null && _transport.IsConnected)
             {
+                string scopes = string.Join(",", _scopes.Value ?? new List<string?>());
                 // The send runs on a thread-pool task that is not awaited, so Log returns first,
                 // send failures never reach the catch below, and record order is not guaranteed.
                 Task.Run(async () =>await _transport.Log(new LoggerPayload()
@@ -44,7 +45,7 @@ public class MqLogger : ILogger
                     Text = message,
                     MetaData = new()
                     {
-                        {"Scopes",  string.Join(",", _scopes)},
+                        {"Scopes",  scopes},
                         {"Hostname", Environment.MachineName},
                         {"Category", category},
                         {"Exception", exception?.ToString() ?? ""}
@@ -74,16 +75,19 @@ public class MqLogger : ILogger
     public IDisposable BeginScope<TState>(TState state)
     {
         string? s = state.ToString();
-        _scopes.Add(s);
-        return new ScopeDisposer(_scopes, s);
+        List<string?>? previous = _scopes.Value;
+        List<string?> current = previous == null ? new List<string?>() : new List<string?>(previous);
+        current.Add(s);
+        _scopes.Value = current;
+        return new ScopeDisposer(_scopes, previous);
     }
 
     private class ScopeDisposer : IDisposable
     {
-        private readonly string? _scope;
-        private readonly List<string?> _scopes;
+        private readonly List<string?>? _scope;
+        private readonly AsyncLocal<List<string?>> _scopes;
 
-        public ScopeDisposer(List<string?> scopes, string? scope)
+        public ScopeDisposer(AsyncLocal<List<string?>> scopes, List<string?>? scope)
         {
             _scopes = scopes;
             _scope = scope;
@@ -91,9 +95,8 @@ public class MqLogger : ILogger
 
         public void Dispose()
         {
-            // Remove drops the first equal string, so with two identical open scopes the earlier
-            // entry goes; the joined text is the same either way.
-            _scopes.Remove(_scope);
+            // Restores the scope list that was current when this scope began.
+            _scopes.Value = _scope!;
         }
     }
 }
