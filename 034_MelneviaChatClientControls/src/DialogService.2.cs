@@ -186,7 +186,7 @@ public class DialogService : IDialogService
         OnDialogRequested?.Invoke(this, new Notification()
         {
             Type = NotificationType.LoadApplicationModal,
-            Prompt = typeof(T),
+            Prompt = null,
             Data = new OpenApplicationRequest()
             {
                 ApplicationId = applicationId,
