@@ -162,7 +162,7 @@ namespace Melnevia.Chat.Client.Controls
             OnDialogRequested?.Invoke(this, new Base.Abstractions.Notification(null)
             {
                 Type = NotificationType.OpenApplication,
-                Prompt = typeof(T),
+                Prompt = null,
                 Data = new OpenApplicationRequest() { ApplicationId = applicationId, ActionName = actionName, ChatId = chatId },
             });
         }
