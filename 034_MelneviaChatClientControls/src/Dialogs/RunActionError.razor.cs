@@ -17,10 +17,10 @@ public partial class RunActionError
     /// </summary>
     public ITranslator ApplicationTranslator()
     {
-        // GetApplication returns a nullable app, and the translator is read from it with no null
-        // check.
+        // GetApplication returns a nullable app; when it is missing, the dialog's own translator is
+        // used.
         IApp? app = ApplicationManager.GetApplication(Payload.AppId);
 
-        return app.Translator;
+        return app?.Translator ?? (ITranslator)Translator;
     }
 }
