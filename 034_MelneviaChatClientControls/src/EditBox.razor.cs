@@ -54,7 +54,7 @@ namespace Melnevia.Chat.Client.Controls
                 // SetUpdatesAttributeName marks "value" as browser-updated so the rendered value
                 // is not reapplied over the user's input.
                 builder.AddAttribute(12, "value", BindConverter.FormatValue(Value));
-                builder.AddAttribute(13, "onchange", EventCallback.Factory.CreateBinder(this, value => Value = value, Value));
+                builder.AddAttribute(13, "onchange", EventCallback.Factory.CreateBinder(this, async value => { Value = value; await ValueChanged.InvokeAsync(value); }, Value));
                 builder.SetUpdatesAttributeName("value");
                 builder.CloseElement();
                 builder.OpenElement(15, "button");
