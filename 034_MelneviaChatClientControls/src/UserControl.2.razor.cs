@@ -22,6 +22,14 @@ public class UserControl : ComponentBase
 
     [Parameter] public Type? Type { get; set; } = null;
 
+    private bool _typeSupplied;
+
+    public override Task SetParametersAsync(ParameterView parameters)
+    {
+        _typeSupplied = parameters.TryGetValue<Type?>(nameof(Type), out var suppliedType) && suppliedType != null;
+        return base.SetParametersAsync(parameters);
+    }
+
     [Inject] private IDialogService? DialogService { get; set; } = null;
     [Inject] private IApplicationRunner? ApplicationRunner { get; set; } = null;
     [Inject] private IApplicationManager? ApplicationManager { get; set; } = null;
@@ -140,8 +148,7 @@ public class UserControl : ComponentBase
 
                     }
 
-                    // An explicitly supplied Type wins at first initialization, but
-                    // OnParametersSetAsync resets it, so after that the registry's choice is used.
+                    // An explicitly supplied Type wins; otherwise the registry's choice is used.
                     if (Type == null) Type = controlDefinition.ControlType;
                 }
                 else
@@ -168,9 +175,10 @@ public class UserControl : ComponentBase
 
     protected override async Task OnParametersSetAsync()
     {
-        // Clearing Type first makes every parameter update look the control up again for the
-        // current Data; otherwise the type chosen for an earlier payload would stay.
-        Type = null;
+        // Unless the parent supplied a Type, clearing it first makes every parameter update look
+        // the control up again for the current Data; otherwise the type chosen for an earlier
+        // payload would stay.
+        if (!_typeSupplied) Type = null;
         await SetupControl();
     }
 
