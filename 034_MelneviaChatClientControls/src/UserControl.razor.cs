@@ -190,6 +190,8 @@ public class UserControl : ComponentBase
 
     private DynamicComponent? MelneviaPayloadControl { get; set; }
 
+    private Type? _resolvedType;
+
 
 
     /// <summary>
@@ -263,12 +265,13 @@ public class UserControl : ComponentBase
                     if (Type == null)
                     {
                         Type = controlDefinition.ControlType;
+                        _resolvedType = Type;
                     }
                 }
                 else
                 {
                     // With no match Type keeps its current value; after OnParametersSetAsync that
-                    // is null, so the fallback alert renders.
+                    // is null unless the parent supplied one, so the fallback alert renders.
                     Logger!.LogError($"Control not found for {payloadType}");
                 }
             }
@@ -301,9 +304,13 @@ public class UserControl : ComponentBase
     /// </summary>
     protected override async Task OnParametersSetAsync()
     {
-        // Force control re-render
-        Type = null;
-        // Type was cleared just before, so a new payload is matched afresh and a control chosen
+        // Force control re-render; a Type supplied by the parent is kept
+        if (Type != null && Type == _resolvedType)
+        {
+            Type = null;
+        }
+        _resolvedType = null;
+        // A resolved Type was cleared just before, so a new payload is matched afresh and a control chosen
         // for an earlier payload type is not kept.
         await SetupControl();
     }
