@@ -86,6 +86,9 @@ public class SignInApp : BaseServerApp
         var email = userEmail.Email.ToLower();
         var existingUserByEmail = await _storage.FindById<EmailProfile>(email);
 
+        if (existingUserByEmail == null)
+            return null;
+
         var melneviaUserById = await _storage.FindById<MelneviaUser>(existingUserByEmail.MelneviaUserId);
 
         return new MelneviaUserPayload() { D = melneviaUserById };
