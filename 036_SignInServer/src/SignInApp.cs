@@ -182,6 +182,8 @@ public class SignInApp : BaseServerApp
     {
         var email = userEmail.Email.ToLower();
         var email_profile = await _storage.FindById<EmailProfile>(email);
+        if (email_profile?.MelneviaUserId == null)
+            return new Melnevia.Chat.Base.Server.Models.MelneviaUserPayload();
         var user_profile = await _storage.FindById<Melnevia.Chat.Abstraction.Models.Entities.MelneviaUser>(email_profile.MelneviaUserId);
 
         return new Melnevia.Chat.Base.Server.Models.MelneviaUserPayload()
