@@ -42,7 +42,9 @@ public class ContactsApp : BaseServerApp
         if (ctx.IsNotAuthenticated())
             throw new Exception("Not authenticated");
         var response = new LetsConnectResponse();
-        var userProfile = ctx.Repository.Find<EmailProfile>(ep => ep.Id == arg2.Email).First();
+        var userProfile = ctx.Repository.Find<EmailProfile>(ep => ep.Id == arg2.Email).FirstOrDefault();
+        if (userProfile is null)
+            return response;
         await ctx.Comms.Send(new LetsBeFriendsQuestion { From = ctx.User }, userProfile.Id);
 
         return response;

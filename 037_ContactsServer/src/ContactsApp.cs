@@ -51,7 +51,9 @@ public class ContactsApp: BaseServerApp
         }
         LetsConnectResponse response = new LetsConnectResponse();
 
-        var u =  ctx.Repository.Find<EmailProfile>(ep => ep.Id == arg2.Email).First();
+        var u =  ctx.Repository.Find<EmailProfile>(ep => ep.Id == arg2.Email).FirstOrDefault();
+        if (u is null)
+            return response;
         await ctx.Comms.Send(new LetsBeFriendsQuestion
         {
             From = ctx.User,
