@@ -54,13 +54,16 @@ public class PGPApp(IMelneviaUserService userService) : BaseServerApp(new Static
         
         // A key can be stored only once. Any non-empty stored key blocks a new one. A null or
         // empty key counts as unset, so it can be written.
-        if (!string.IsNullOrEmpty(profile.D.PublicKey))
+        if (!string.IsNullOrEmpty(profile?.D?.PublicKey))
         {
             return new UserCryptoProfileResponse().WithError(Translator, request, "cannotOverridePublicKey");
         }
 
-        // Sets the key on the loaded profile and also persists it through UpdatePublicKey.
-        profile.D.PublicKey = request.PublicKey;
+        // Sets the key on the loaded profile, when it has data, and also persists it through UpdatePublicKey.
+        if (profile?.D != null)
+        {
+            profile.D.PublicKey = request.PublicKey;
+        }
 
         await userService.UpdatePublicKey(context, context.MelneviaIdSender, request.PublicKey);
         
