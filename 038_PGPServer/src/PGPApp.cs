@@ -45,13 +45,16 @@ public class PGPApp(IMelneviaUserService userService)
 
 		// A null or empty stored key counts as absent, so first registration goes through; any
 		// non-empty key blocks it, leaving RecreateUserProfile as the way to replace it.
-		if (!string.IsNullOrEmpty(dbProfile.D.PublicKey))
+		if (!string.IsNullOrEmpty(dbProfile?.D?.PublicKey))
 		{
 			// Public key already exists!
 			return new UserCryptoProfileResponse().WithError(Translator, request, "cannotOverridePublicKey");
 		}
 
-		dbProfile.D.PublicKey = request.PublicKey;
+		if (dbProfile?.D != null)
+		{
+			dbProfile.D.PublicKey = request.PublicKey;
+		}
 		await userService.UpdatePublicKey(context, context.MelneviaIdSender, request.PublicKey);
 		return new UserCryptoProfileResponse();
 	}
