@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Chat.Model;
 using Chat.Model.Messages;
@@ -233,36 +234,46 @@ public class ChatApp : BaseServerApp
                 .Send(request, member.UserId);
         }
     }
+    private static readonly SemaphoreSlim SavePayloadLock = new SemaphoreSlim(1, 1);
+
     private static async Task<(Conversation conversation, CommunicationLine line)> SavePayload(IMelneviaServerContext context, string conversationId, SecuredData incomingText)
     {
-        var conversation = await context.Repository
-            .FindById<Conversation>(conversationId);
-
-        // Only the C part of the secured data is stored in the line; the entry keeps a text form
-        // of it as AltText.
-        var line = new CommunicationLine()
+        await SavePayloadLock.WaitAsync();
+        try
         {
-            D = incomingText.C
-        };
+            var conversation = await context.Repository
+                .FindById<Conversation>(conversationId);
 
-        // We save only encrypted data
-        var commLine = await context
-            .Repository
-            .Insert(line);
+            // Only the C part of the secured data is stored in the line; the entry keeps a text form
+            // of it as AltText.
+            var line = new CommunicationLine()
+            {
+                D = incomingText.C
+            };
 
-        var conversationEntry = new Entry()
+            // We save only encrypted data
+            var commLine = await context
+                .Repository
+                .Insert(line);
+
+            var conversationEntry = new Entry()
+            {
+                Id = commLine.Id,
+                AuthorId = context.MelneviaIdSender,
+                AltText = ((SecuredData)incomingText).ToString(),
+            };
+
+            // The entry shares the line's Id, which is how LoadChatPayloads matches requested ids to
+            // stored lines.
+            conversation.Entries.Add(conversationEntry);
+
+            await context.Repository.Update(conversation);
+
+            return (conversation, commLine);
+        }
+        finally
         {
-            Id = commLine.Id,
-            AuthorId = context.MelneviaIdSender,
-            AltText = ((SecuredData)incomingText).ToString(),
-        };
-
-        // The entry shares the line's Id, which is how LoadChatPayloads matches requested ids to
-        // stored lines.
-        conversation.Entries.Add(conversationEntry);
-
-        await context.Repository.Update(conversation);
-
-        return (conversation, commLine);
+            SavePayloadLock.Release();
+        }
     }
 }
