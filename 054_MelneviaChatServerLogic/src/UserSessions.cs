@@ -109,7 +109,9 @@ public class UserSessions : IUserSessions
     {
         var s
             = GetSession(contextTransportInfo.UserId, contextTransportInfo.Token);
-        // GetSession returns null when there is no live session, so this line throws in that case.
+        // GetSession returns null when there is no live session, so there is nothing to update in that case.
+        if (s == null)
+            return;
         s.ConnectionId = contextTransportInfo.SenderConnectionId;
         await _repo.Update<MelneviaUserSession>((MelneviaUserSession)s);
     }
