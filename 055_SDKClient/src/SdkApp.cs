@@ -74,8 +74,8 @@ public class SdkApp : BaseThinClientApp
         }
         // Read appId from package.json
         string packageJsonContent = await File.ReadAllTextAsync(packageJsonPath);
-        // Reads appId by pattern rather than parsing JSON, so the trailing comment written by
-        // GetPackageFile does not get in the way. Only the first match counts, and the value
+        // Reads appId by pattern rather than parsing JSON, so a trailing comment after the value
+        // does not get in the way. Only the first match counts, and the value
         // cannot contain a quote.
         var appIdMatch = Regex.Match(packageJsonContent, @"""appId"":\s*""([^""]+)""");
         // On success this pattern always yields two groups, so Success is the check that decides.
@@ -133,9 +133,9 @@ public class SdkApp : BaseThinClientApp
         foreach (var file in files)
         {
             // Use paths relative to project.Path for jsFilePath
-            string jsFileName = Path.GetFileName(file);
-            // Each entry is rebuilt from the project folder plus the bare file name. For example,
-            // Projects\X\lib\a.js is added as Projects\X\a.js.
+            string jsFileName = Path.GetRelativePath(project.Path, file);
+            // Each entry is rebuilt from the project folder plus the relative path. For example,
+            // Projects\X\lib\a.js is added as Projects\X\lib\a.js.
             string jsFilePath = Path.Combine(project.Path, jsFileName);
 
             jsPackage.Files.Add(new JSApplicationFile(jsFilePath));
@@ -168,8 +168,8 @@ public class SdkApp : BaseThinClientApp
 
 
     /// <summary>
-    /// Scans the whole documents folder recursively. An unreadable subfolder makes
-    /// Directory.GetFiles throw for the entire call. C# projects have no package.json and are not
+    /// Scans the whole documents folder recursively. Unreadable subfolders are skipped.
+    /// C# projects have no package.json and are not
     /// listed.
     /// </summary>
     public async Task<ProjectList> ListProjects(IThinClientContext context)
@@ -178,7 +178,8 @@ public class SdkApp : BaseThinClientApp
         string projectFolder = ProjectFiles.GetProjectsFolder();
 
         // Get all package.json files
-        var files = Directory.GetFiles(projectFolder, "package.json", SearchOption.AllDirectories);
+        var files = Directory.GetFiles(projectFolder, "package.json",
+            new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true, AttributesToSkip = 0 });
 
         // Process each package.json file
         var result = new List<MelneviaApplicationProject>();
@@ -229,7 +230,7 @@ public class SdkApp : BaseThinClientApp
 
     /// <summary>
     /// A new appId is generated on every call, while the name comes from only 400 combinations. If
-    /// a name repeats, the existing folder is reused and its three files are overwritten.
+    /// a name repeats and its folder already holds entries, a unique suffix is added to the name.
     /// </summary>
     public async Task<MelneviaApplicationProject> CreatNewApplication(IThinClientContext context)
     {
@@ -240,6 +241,11 @@ public class SdkApp : BaseThinClientApp
         // The folder is created inside GetProjectsFolder(), so it passes Load's folder check and
         // is found by ListProjects.
         string tempFolder = ProjectFiles.GetProjectFolder(projectName);
+        if (Directory.EnumerateFileSystemEntries(tempFolder).Any())
+        {
+            projectName += "." + Guid.NewGuid().ToString("N");
+            tempFolder = ProjectFiles.GetProjectFolder(projectName);
+        }
 
         // Create the main.js file
         string mainJs = Path.Combine(tempFolder, "main.js");
@@ -277,6 +283,11 @@ public class SdkApp : BaseThinClientApp
         // Create project with random name using factory method
         string projectName = ProjectFiles.GenerateRandomProjectName();
         string tempFolder = ProjectFiles.GetCSharpProjectFolder(projectName);
+        if (Directory.EnumerateFileSystemEntries(tempFolder).Any())
+        {
+            projectName += "." + Guid.NewGuid().ToString("N");
+            tempFolder = ProjectFiles.GetCSharpProjectFolder(projectName);
+        }
 
         // Create the .csproj file
         string csprojPath = Path.Combine(tempFolder, $"{projectName}.csproj");
@@ -365,14 +376,13 @@ ISC License
         /// <returns>The package.json file contents as a string</returns>
         public static string GetPackageFile(string appId, string projectName)
         {
-            // The appId line carries a trailing comment. Load's pattern matches only the quoted
-            // pair before it.
+            // Load's pattern matches the quoted appId pair.
             return $@"{{
   ""name"": ""{projectName}"",
   ""version"": ""1.0.0"",
   ""description"": ""A Melnevia SDK Application"",
   ""main"": ""main.js"",
-  ""appId"": ""{appId}"", // Unique application ID
+  ""appId"": ""{appId}"",
   ""scripts"": {{
     ""test"": ""echo \""Error: no test specified\"" && exit 1"",
     ""start"": ""node main.js""
