@@ -27,32 +27,32 @@ public class ClientActionHelper : IClientActionHelper
         // link's Type, so only links holding T are returned.
         var dataType = GenerateMelneviaPayloadEntityLinkRequest.MaptToType<T>();
 
-        var retrurn = await context.RunAction("Link.Client.LinkApp", "List", null) as LinkList;
+        var response = await context.RunAction("Link.Client.LinkApp", "List", null) as LinkList;
 
         List<UserLink> links = [];
-        links.AddRange(retrurn!.D.Where(x => string.Equals(x.Type, dataType, StringComparison.OrdinalIgnoreCase)));
+        links.AddRange(response!.D.Where(x => string.Equals(x.Type, dataType, StringComparison.OrdinalIgnoreCase)));
 
         return [.. links.Select(x => x.Id)];
     }
 
     public async Task<T?> GetLinkData<T>(IThinClientContext context, IPlatformServices platformServices, string id) where T : IPayload
     {
-        var retrurn = await context.RunAction("Link.Client.LinkApp", "OpenLink", new OpenPublicLinkRequest { Id = id }) as GetPublicLinkResponse;
+        var response = await context.RunAction("Link.Client.LinkApp", "OpenLink", new OpenPublicLinkRequest { Id = id }) as GetPublicLinkResponse;
 
-        if (retrurn == null || retrurn.Action != MelneviaAction.LoadAndShow)
+        if (response == null || response.Action != MelneviaAction.LoadAndShow)
         {
             throw new Exception($"Link with id {id} does not contain load and show action");
         }
 
         // A missing "type" entry gives null, which fails the comparison below and throws.
-        var dataType = retrurn.Data.FirstOrDefault(a => a.K == "type")?.V;
+        var dataType = response.Data.FirstOrDefault(a => a.K == "type")?.V;
 
         if (dataType != GenerateMelneviaPayloadEntityLinkRequest.MaptToType(typeof(T)))
         {
             throw new Exception($"Link with id {id} does not contain data of type {typeof(T).Name}");
         }
 
-        var dataEnvelope = retrurn.Data.FirstOrDefault(a => a.K == "data")?.V;
+        var dataEnvelope = response.Data.FirstOrDefault(a => a.K == "data")?.V;
 
         // If there is no "data" entry, null is passed to envelope decoding.
         var data = platformServices.EnveloperService.GetDataFromEnvelope<T>(dataEnvelope);

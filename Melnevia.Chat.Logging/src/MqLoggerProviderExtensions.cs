@@ -84,19 +84,19 @@ public class MqLogger : ILogger
 
     private class ScopeDisposer : IDisposable
     {
-        private readonly List<string?>? _scope;
+        private readonly List<string?>? _previous;
         private readonly AsyncLocal<List<string?>> _scopes;
 
-        public ScopeDisposer(AsyncLocal<List<string?>> scopes, List<string?>? scope)
+        public ScopeDisposer(AsyncLocal<List<string?>> scopes, List<string?>? previous)
         {
             _scopes = scopes;
-            _scope = scope;
+            _previous = previous;
         }
 
         public void Dispose()
         {
             // Restores the scope list that was current when this scope began.
-            _scopes.Value = _scope!;
+            _scopes.Value = _previous!;
         }
     }
 }

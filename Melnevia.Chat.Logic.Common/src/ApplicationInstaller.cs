@@ -72,8 +72,8 @@ public class ApplicationInstaller : IApplicationInstaller
                 var guid = IdProvider.Get();
                 // Formats the unmatched type as a table entry with a fresh identifier, ready to
                 // copy into the list below.
-                var lol = $",(\"{guid}\",\"{appType}\")";
-                _logger.LogError($"App not found {appType} {guid} {lol}");
+                var tableEntry = $",(\"{guid}\",\"{appType}\")";
+                _logger.LogError($"App not found {appType} {guid} {tableEntry}");
                 id = guid.ToString();
             }
             // Client and server types share one identifier, so loading both halves of a module in

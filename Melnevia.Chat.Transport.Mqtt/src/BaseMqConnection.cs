@@ -447,18 +447,18 @@ public abstract partial class BaseMqConnection : IConnection
     /// Appends the inner exception's message, e.g. "Failed" with inner "refused" gives "Failed
     /// (refused)". A blank inner message is skipped.
     /// </summary>
-    private string AddInnerDetails(string erroLine, Exception? ex)
+    private string AddInnerDetails(string errorLine, Exception? ex)
     {
         if (ex != null && ex.InnerException != null)
         {
             var inner = ex.InnerException.Message;
             if (!string.IsNullOrWhiteSpace(inner))
             {
-                erroLine += $" ({inner})";
+                errorLine += $" ({inner})";
             }
         }
 
-        return erroLine;
+        return errorLine;
     }
 
     /// <summary>

@@ -87,8 +87,8 @@ namespace Melnevia.Chat.Client.Components.Apps.Settings
         {
             var s = await SessionService.LoadSession();
             string? signInEmail = Payload.Settings?.LastEmail;
-            var brackted = string.IsNullOrEmpty(signInEmail) ? "" : " <" + signInEmail + ">";
-            var displayNameAndAccount = $"{s.DisplayName}{brackted} ({s.MelneviaUserId})";
+            var bracketedEmail = string.IsNullOrEmpty(signInEmail) ? "" : " <" + signInEmail + ">";
+            var displayNameAndAccount = $"{s.DisplayName}{bracketedEmail} ({s.MelneviaUserId})";
             return displayNameAndAccount;
         }
         private string GetTranslatedLanguage(string culture)
