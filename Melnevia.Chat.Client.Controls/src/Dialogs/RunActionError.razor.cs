@@ -21,6 +21,6 @@ public partial class RunActionError
         // used.
         IApp? app = ApplicationManager.GetApplication(Payload.AppId);
 
-        return app?.Translator ?? (ITranslator)Translator;
+        return app?.Translator ?? Translator;
     }
 }
