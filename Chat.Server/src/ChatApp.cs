@@ -260,7 +260,7 @@ public class ChatApp : BaseServerApp
             {
                 Id = commLine.Id,
                 AuthorId = context.MelneviaIdSender,
-                AltText = ((SecuredData)incomingText).ToString(),
+                AltText = incomingText.ToString(),
             };
 
             // The entry shares the line's Id, which is how LoadChatPayloads matches requested ids to

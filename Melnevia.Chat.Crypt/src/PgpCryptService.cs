@@ -76,7 +76,7 @@ namespace Melnevia.Chat.Crypt
                 
                 
 
-                if (!(string.IsNullOrEmpty((userProfileResponse as UserPublicKeyResponse)?.PublicKey)))
+                if (!string.IsNullOrEmpty(publicKeyResponse.PublicKey))
                 {
                     throw new MelneviaException("keysExistPleaseRecoverWithMnemonic", translator);
                 }
