@@ -85,20 +85,20 @@ public class ChatApp : BaseFatClientApp
         await context.Client.Send(data);
     }
 
-    public async Task Send(IFatClientContext context, SendChatPayloadRequest arg2)
+    public async Task Send(IFatClientContext context, SendChatPayloadRequest request)
     {
-        await context.Client.Send(arg2);
+        await context.Client.Send(request);
     }
 
-    public async Task<EntriesPayloadsResponse> LoadChatPayloads(IFatClientContext context, EntriesPayloadsRequest arg2)
+    public async Task<EntriesPayloadsResponse> LoadChatPayloads(IFatClientContext context, EntriesPayloadsRequest request)
     {
-        var data = await context.Client.Request<EntriesPayloadsResponse>(arg2);
+        var data = await context.Client.Request<EntriesPayloadsResponse>(request);
         return data;
     }
 
-    public async Task<LoadConversationResponse> LoadConversation(IFatClientContext context, LoadConversationRequest arg2)
+    public async Task<LoadConversationResponse> LoadConversation(IFatClientContext context, LoadConversationRequest request)
     {
-        var data = await context.Client.Request<LoadConversationResponse>(arg2);
+        var data = await context.Client.Request<LoadConversationResponse>(request);
         return data;
     }
 

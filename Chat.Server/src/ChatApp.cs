@@ -34,16 +34,16 @@ public class ChatApp : BaseServerApp
         return Task.CompletedTask;
     }
 
-    private async Task<EntriesPayloadsResponse> LoadChatPayloads(IMelneviaServerContext ctx, EntriesPayloadsRequest arg2)
+    private async Task<EntriesPayloadsResponse> LoadChatPayloads(IMelneviaServerContext ctx, EntriesPayloadsRequest request)
     {
         if (ctx.IsNotAuthenticated()) throw new MelneviaException("Not authenticated");
-        if (string.IsNullOrWhiteSpace(arg2.ConversationId)) throw new MelneviaException( "ConversationId is null");
-        var conversationMember = ctx.Repository.Find<ConversationMember>(e => e.ConversationId == arg2.ConversationId && e.UserId == ctx.MelneviaIdSender);
+        if (string.IsNullOrWhiteSpace(request.ConversationId)) throw new MelneviaException( "ConversationId is null");
+        var conversationMember = ctx.Repository.Find<ConversationMember>(e => e.ConversationId == request.ConversationId && e.UserId == ctx.MelneviaIdSender);
         if (conversationMember == null || !conversationMember.Any()) throw new MelneviaException("Not a member of this conversation");
-        var conversation = await ctx.Repository.FindById<Conversation>(arg2.ConversationId);
+        var conversation = await ctx.Repository.FindById<Conversation>(request.ConversationId);
         // Only ids that belong to this conversation's entries are kept, so a member cannot fetch
         // payloads from another conversation by passing foreign ids.
-        var listOfEntries = arg2.D.Where(e => conversation.Entries.Any(ce => ce.Id == e)).ToList();
+        var listOfEntries = request.D.Where(e => conversation.Entries.Any(ce => ce.Id == e)).ToList();
         // Returns an empty list rather than querying with an empty filter.
         if (!listOfEntries.Any()) return new EntriesPayloadsResponse { D = [] };
         
@@ -51,16 +51,16 @@ public class ChatApp : BaseServerApp
         return new EntriesPayloadsResponse { D = listOfPayloads };
     }
 
-    public async Task<LoadConversationResponse> LoadConversation(IMelneviaServerContext ctx, LoadConversationRequest arg2)
+    public async Task<LoadConversationResponse> LoadConversation(IMelneviaServerContext ctx, LoadConversationRequest request)
     {
         if (ctx.IsNotAuthenticated()) throw new NotAuthenticated();
 
-        var listOfMembers = ctx.Repository.Find<ConversationMember>(e => e.ConversationId == arg2.Id);
+        var listOfMembers = ctx.Repository.Find<ConversationMember>(e => e.ConversationId == request.Id);
         // Membership is checked before the conversation is loaded, so non-members learn nothing
         // about it.
         if (!listOfMembers.Any(e => e.UserId == ctx.MelneviaIdSender)) throw new MelneviaException("Not a member of this conversation");
 
-        var conversation = await ctx.Repository.FindById<Conversation>(arg2.Id);
+        var conversation = await ctx.Repository.FindById<Conversation>(request.Id);
 
         var listOfUsers = listOfMembers.Select(e => e.UserId).ToList();
 

@@ -70,9 +70,9 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
     /// Flattens MelneviaMain's result. On the "refreshNeeded" path DeviceContacts is empty, so D is an
     /// empty list.
     /// </summary>
-    public async Task<ContactsListPayload?> GetContacts(IFatClientContext arg1)
+    public async Task<ContactsListPayload?> GetContacts(IFatClientContext context)
     {
-        var contacts = await MelneviaMain(arg1);
+        var contacts = await MelneviaMain(context);
 
         return new ContactsListPayload()
         {
@@ -83,16 +83,16 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
     /// <summary>
     /// Never reads the phone or the server. Only a cached list stored less than a day ago counts.
     /// </summary>
-    public async Task<ContactListResponse> MelneviaMain(IFatClientContext arg1)
+    public async Task<ContactListResponse> MelneviaMain(IFatClientContext context)
     {
         // A list with no LastUpdated fails the check below and counts as stale. A list touched at
         // 09:00 UTC is served until 09:00 UTC the next day.
-        var cachedContacts = await GetDeviceStorageContacts(arg1);
+        var cachedContacts = await GetDeviceStorageContacts(context);
         
         // Use cached contacts only if they were updated within the last day
         if (cachedContacts != null && cachedContacts.LastUpdated > DateTime.UtcNow.AddDays(-1))
         {
-            _logger.LogInformation("Using cached contacts from device storage for user {UserId}", arg1.User?.Id ?? "unknown");
+            _logger.LogInformation("Using cached contacts from device storage for user {UserId}", context.User?.Id ?? "unknown");
             return new ContactListResponse() 
             { 
                 DeviceContacts = cachedContacts
@@ -108,7 +108,7 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
     /// Rebuilds the cache from all three sources. Without phone-book permission it stops with
     /// "noAccess" before any source is read.
     /// </summary>
-    public async Task<ContactListResponse> RefreshContactsCache(IFatClientContext arg1)
+    public async Task<ContactListResponse> RefreshContactsCache(IFatClientContext context)
     {
         if(!await _contactsProvider.IsReadingAllowed())
         {
@@ -118,20 +118,20 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
         var result = new ContactListResponse();
 
         // For a signed-out user RemoteList is never touched, so AllLoaded stays false.
-        if (arg1.Client.IsSignedIn)
+        if (context.Client.IsSignedIn)
         {
-            var userContacts = await GetServerSideContacts(arg1);
+            var userContacts = await GetServerSideContacts(context);
             result.RemoteList.D.AddRange(userContacts);
             result.RemoteList.Touch();
         }
 
         // The previous cache is read before it is overwritten, so contacts known only from it
         // survive the merge.
-        var contacts2 = await GetDeviceStorageContacts(arg1);
+        var contacts2 = await GetDeviceStorageContacts(context);
         result.DeviceContacts.D.AddRange(contacts2?.D ?? new List<Contacts.Model.Contact>());
         result.DeviceContacts.Touch();
         
-        var deviceContacts = await GetDeviceContacts(arg1);
+        var deviceContacts = await GetDeviceContacts(context);
         deviceContacts.ThrowIfError(Translator);
         
         result.PhoneBook.D.AddRange(deviceContacts?.D ?? new List<Contacts.Model.Contact>());
@@ -143,7 +143,7 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
 
         // Stored under the fixed ContactsList.ContactsListId, the same id GetDeviceStorageContacts
         // reads back.
-        await SaveCachedCompleteList(arg1, completeList);
+        await SaveCachedCompleteList(context, completeList);
 
         return result;
     }
@@ -152,20 +152,20 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
     /// Without permission, this shows a yes/no dialog whose answer goes to AllowedToTakeContacts.
     /// It then returns an empty response at once instead of waiting for the answer.
     /// </summary>
-    public async Task<DeviceContactsListResponse> GetDeviceContacts(IFatClientContext arg1)
+    public async Task<DeviceContactsListResponse> GetDeviceContacts(IFatClientContext context)
     {
-        _logger.LogInformation("Checking if reading contacts from device is allowed for user {UserId}", arg1.User?.Id ?? "unknown");
+        _logger.LogInformation("Checking if reading contacts from device is allowed for user {UserId}", context.User?.Id ?? "unknown");
         if (!await _contactsProvider.IsReadingAllowed())
         {
             _dialogService.YesNo(Translator["canIAskForContacts"], Id, nameof(AllowedToTakeContacts));
             return new DeviceContactsListResponse();
         }
 
-        _logger.LogInformation("Reading contacts from device is allowed for user {UserId}", arg1.User?.Id ?? "unknown");
+        _logger.LogInformation("Reading contacts from device is allowed for user {UserId}", context.User?.Id ?? "unknown");
 
-        _logger.LogInformation("Getting contacts from device provider for user {UserId}", arg1.User?.Id ?? "unknown");
+        _logger.LogInformation("Getting contacts from device provider for user {UserId}", context.User?.Id ?? "unknown");
         var contacts = await _contactsProvider.GetAllContacts() ?? new();
-        _logger.LogInformation("Got {Count} contacts from device provider for user {UserId}", contacts.Count, arg1.User?.Id ?? "unknown");
+        _logger.LogInformation("Got {Count} contacts from device provider for user {UserId}", contacts.Count, context.User?.Id ?? "unknown");
 
         return new DeviceContactsListResponse() { D = contacts };
     }
@@ -174,19 +174,19 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
     /// Unlike GetDeviceContacts, no dialog is shown here. Missing permission is reported as
     /// "noAccess".
     /// </summary>
-    public async Task<DeviceContactsListResponse> RefreshDeviceContacts(IFatClientContext arg1)
+    public async Task<DeviceContactsListResponse> RefreshDeviceContacts(IFatClientContext context)
     {
-        _logger.LogInformation("RefreshDeviceContacts called for user {UserId}", arg1.User?.Id ?? "unknown");
+        _logger.LogInformation("RefreshDeviceContacts called for user {UserId}", context.User?.Id ?? "unknown");
         
         if (!await _contactsProvider.IsReadingAllowed())
         {
-            _logger.LogWarning("Permission not granted to read contacts for user {UserId}", arg1.User?.Id ?? "unknown");
+            _logger.LogWarning("Permission not granted to read contacts for user {UserId}", context.User?.Id ?? "unknown");
             return new DeviceContactsListResponse().WithError(Translator, _cultureManager.Current, "noAccess");
         }
 
-        _logger.LogInformation("Fetching contacts from device provider for user {UserId}", arg1.User?.Id ?? "unknown");
+        _logger.LogInformation("Fetching contacts from device provider for user {UserId}", context.User?.Id ?? "unknown");
         var contacts = await _contactsProvider.GetAllContacts() ?? new();
-        _logger.LogInformation("Fetched {Count} contacts from device provider for user {UserId}", contacts.Count, arg1.User?.Id ?? "unknown");
+        _logger.LogInformation("Fetched {Count} contacts from device provider for user {UserId}", contacts.Count, context.User?.Id ?? "unknown");
 
         return new DeviceContactsListResponse() { D = contacts };
     }
@@ -195,9 +195,9 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
     /// Reads the single list stored under ContactsList.ContactsListId. Callers treat a null result
     /// as no cache.
     /// </summary>
-    private async Task<ContactsList?> GetDeviceStorageContacts(IFatClientContext arg1)
+    private async Task<ContactsList?> GetDeviceStorageContacts(IFatClientContext context)
     {
-        var deviceStorage = arg1.DeviceStorage;
+        var deviceStorage = context.DeviceStorage;
         
         _logger.LogInformation("Getting contacts from device storage");
         return await deviceStorage.Get<ContactsList>(ContactsList.ContactsListId);
@@ -207,9 +207,9 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
     /// Setting the Id is what lets GetDeviceStorageContacts find the list again. With no device
     /// storage, nothing is saved and no error is raised.
     /// </summary>
-    private async Task SaveCachedCompleteList(IFatClientContext arg1, ContactsList contacts)
+    private async Task SaveCachedCompleteList(IFatClientContext context, ContactsList contacts)
     {
-        var deviceStorage = arg1.DeviceStorage;
+        var deviceStorage = context.DeviceStorage;
 
         if (deviceStorage != null)
         {
@@ -219,11 +219,11 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
     }
 
 
-    private async Task<List<Contacts.Model.Contact>?> GetServerSideContacts(IFatClientContext arg1)
+    private async Task<List<Contacts.Model.Contact>?> GetServerSideContacts(IFatClientContext context)
     {
         _logger.LogInformation("User is signed in, downloading server side address book");
 
-        var userContacts = await ListServerSideAddressBook(arg1);
+        var userContacts = await ListServerSideAddressBook(context);
 
         userContacts.ThrowIfError(Translator);
 

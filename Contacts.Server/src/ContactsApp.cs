@@ -43,7 +43,7 @@ public class ContactsApp: BaseServerApp
         };
     }
 
-    private async Task<LetsConnectResponse> AddFriend(IMelneviaServerContext ctx, LetsConnectRequest arg2)
+    private async Task<LetsConnectResponse> AddFriend(IMelneviaServerContext ctx, LetsConnectRequest request)
     {
         if (ctx.IsNotAuthenticated())
         {
@@ -51,7 +51,7 @@ public class ContactsApp: BaseServerApp
         }
         LetsConnectResponse response = new LetsConnectResponse();
 
-        var u =  ctx.Repository.Find<EmailProfile>(ep => ep.Id == arg2.Email).FirstOrDefault();
+        var u =  ctx.Repository.Find<EmailProfile>(ep => ep.Id == request.Email).FirstOrDefault();
         if (u is null)
             return response;
         await ctx.Comms.Send(new LetsBeFriendsQuestion
@@ -92,19 +92,19 @@ public class ContactsApp: BaseServerApp
         return Task.FromResult(response);
     }
 
-    public async Task AddContact(IMelneviaServerContext arg1, AddContactRequest arg2)
+    public async Task AddContact(IMelneviaServerContext context, AddContactRequest request)
     {
-        if (arg1.IsNotAuthenticated())
+        if (context.IsNotAuthenticated())
         {
             throw new Exception("Not authenticated");
         }
-        arg1.InitApplicationStorage(arg1.MelneviaIdSender, base.Id);
-        AddressBook addressBook = await arg1.ApplicationStorage.Get<AddressBook>("address-book") ?? new AddressBook();
+        context.InitApplicationStorage(context.MelneviaIdSender, base.Id);
+        AddressBook addressBook = await context.ApplicationStorage.Get<AddressBook>("address-book") ?? new AddressBook();
         addressBook.Persons.Add(new Contact
         {
-            DisplayName = arg2.Contact.Name,
-            Id = arg2.Contact.Id,
+            DisplayName = request.Contact.Name,
+            Id = request.Contact.Id,
         });
-        await arg1.ApplicationStorage.Store(addressBook);
+        await context.ApplicationStorage.Store(addressBook);
     }
 }

@@ -34,14 +34,14 @@ public class App : BaseFatClientApp
         return new();
     }
 
-    private Task<PayloadBase64File> Resize(IFatClientContext arg1, PngResizeRequest arg2)
+    private Task<PayloadBase64File> Resize(IFatClientContext context, PngResizeRequest request)
     {
 #if WINDOWS
-        var i = arg2.Image;
+        var i = request.Image;
 
         using MemoryStream ms = new(Convert.FromBase64String(i.D));
         using var image = System.Drawing.Image.FromStream(ms);
-        using System.Drawing.Bitmap output = new(image, new System.Drawing.Size(image.Width * arg2.D, image.Height * arg2.D));
+        using System.Drawing.Bitmap output = new(image, new System.Drawing.Size(image.Width * request.D, image.Height * request.D));
         var outputClone = output.Clone(new(0, 0, output.Width, output.Height), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
 
         MemoryStream outms = new MemoryStream();
@@ -88,21 +88,21 @@ public class App : BaseFatClientApp
         await SaveToDesktop(arg, resized);
     }
 
-    private async Task SaveToDesktop(IFatClientContext arg1, PayloadBase64File arg2)
+    private async Task SaveToDesktop(IFatClientContext context, PayloadBase64File request)
     {
-        if (arg2 is not null)
+        if (request is not null)
         {
             var i = 0;
             do
             {
-                var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), i + "_" + Path.GetFileName(arg2.FileName));
+                var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), i + "_" + Path.GetFileName(request.FileName));
                 if (File.Exists(path))
                 {
                     i++;
                     continue;
                 }
 
-                File.WriteAllBytes(path, Convert.FromBase64String(arg2.D));
+                File.WriteAllBytes(path, Convert.FromBase64String(request.D));
                 break;
 
             } while (true);

@@ -44,9 +44,9 @@ public class Plus10App : BaseFatClientApp
         return new Melnevia.Chat.Abstraction.Base.BasePayload();
     }
 
-    private async Task<Plus10Invitation> MelneviaMain(Melnevia.Chat.Abstraction.Client.IFatClientContext arg1)
+    private async Task<Plus10Invitation> MelneviaMain(Melnevia.Chat.Abstraction.Client.IFatClientContext context)
     {
-        return await CreateInvitation(arg1);
+        return await CreateInvitation(context);
     }
 
     public async Task<Melnevia.Chat.Abstraction.Base.BasePayload<List<string>>> PendingInvitedEmails(Melnevia.Chat.Abstraction.Client.IFatClientContext arg)

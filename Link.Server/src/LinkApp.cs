@@ -67,10 +67,10 @@ public class LinkApp : Melnevia.Chat.Base.Server.BaseServerApp
     /// <summary>
     /// No sign-in check, so anyone with the id can read the stored action and arguments.
     /// </summary>
-    public async Task<GetPublicLinkResponse> OpenPublicLink(IMelneviaServerContext arg1, GetPublicLinkRequest arg2)
+    public async Task<GetPublicLinkResponse> OpenPublicLink(IMelneviaServerContext context, GetPublicLinkRequest request)
     {
 
-        var link = await arg1.Repository.FindById<PublicLink>(arg2.Id);
+        var link = await context.Repository.FindById<PublicLink>(request.Id);
 
         // An unknown id gets a NOT_ACTION response carrying the translated "notFound" error
         // instead of an exception.
@@ -78,7 +78,7 @@ public class LinkApp : Melnevia.Chat.Base.Server.BaseServerApp
             return new GetPublicLinkResponse()
             {
                 Action = MelneviaAction.NOT_ACTION
-            }.WithError(_translator, arg2, "notFound");
+            }.WithError(_translator, request, "notFound");
 
         var r = new GetPublicLinkResponse()
         {
@@ -94,7 +94,7 @@ public class LinkApp : Melnevia.Chat.Base.Server.BaseServerApp
         return r;
     }
 
-    public async Task<GenerateLinkResponse> GenerateLink(IMelneviaServerContext context, GenerateLinkRequest arg2)
+    public async Task<GenerateLinkResponse> GenerateLink(IMelneviaServerContext context, GenerateLinkRequest request)
     {
         if (string.IsNullOrEmpty(context.MelneviaIdSender))
             throw new Melnevia.Chat.Abstraction.Exceptions.MelneviaException("Not authenticated");
@@ -108,9 +108,9 @@ public class LinkApp : Melnevia.Chat.Base.Server.BaseServerApp
         {
             Id = id,
             Url = url,
-            Action = arg2.Action,
-            Culture = arg2.Culture,
-            Arguments = arg2.Arguments,
+            Action = request.Action,
+            Culture = request.Culture,
+            Arguments = request.Arguments,
             Owner = context.MelneviaIdSender,
         });
         // The URL is returned only after the insert completes; a failed insert returns no URL.

@@ -23,17 +23,17 @@ public class ProfileApp : BaseServerApp
         return Task.CompletedTask;
     }
 
-    private async Task<GetProfileResponse> GetProfile(IMelneviaServerContext arg1, GetProfileRequest arg2)
+    private async Task<GetProfileResponse> GetProfile(IMelneviaServerContext context, GetProfileRequest request)
     {
         // Checked before the lookup so no user-service call runs for an unauthenticated caller.
-        if (arg1.IsNotAuthenticated())
+        if (context.IsNotAuthenticated())
         {
             throw new NotAuthenticated();
         }
 
         // The id comes from the server context, not the request, so each caller gets only their
         // own record.
-        var profile = await _melneviaUserService.GetProfile(arg1, arg1.MelneviaIdSender);
+        var profile = await _melneviaUserService.GetProfile(context, context.MelneviaIdSender);
         
         return new GetProfileResponse()
         {

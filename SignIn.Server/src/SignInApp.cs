@@ -160,10 +160,10 @@ public class SignInApp : BaseServerApp
         };
     }
 
-    private async Task<UseTokenResponse> UseToken(IMelneviaServerContext context, UseTokenRequest arg2)
+    private async Task<UseTokenResponse> UseToken(IMelneviaServerContext context, UseTokenRequest request)
     {
         if(context.IsNotAuthenticated())
-            return new UseTokenResponse().WithError(Translator, arg2, "NotAuthenticated");
+            return new UseTokenResponse().WithError(Translator, request, "NotAuthenticated");
         var sessions = _userSessions.GetSessions(context.MelneviaIdSender);
 
         foreach (var session in sessions)
@@ -175,7 +175,7 @@ public class SignInApp : BaseServerApp
             }
         }
 
-        return new UseTokenResponse().WithError(Translator, arg2, "NotAuthenticated");
+        return new UseTokenResponse().WithError(Translator, request, "NotAuthenticated");
     }
 
     private async Task<MelneviaUserPayload> GetProfile(IMelneviaServerContext context, UserEmail userEmail)

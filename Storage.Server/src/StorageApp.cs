@@ -41,7 +41,7 @@ public class StorageApp(ITypeResolver typeResolver, IRepoProvider repoProvider, 
     #endregion
     #region Client Actions
 
-    private async Task<StoreInStoreResult> StoreInStoreAction(IMelneviaServerContext arg1, StoreInStore arg)
+    private async Task<StoreInStoreResult> StoreInStoreAction(IMelneviaServerContext context, StoreInStore arg)
     {
         var repoName = arg.TypeName;
         var repo = new RepoWrapper<IEntity>(repoProvider.GetRepo(repoName), typeResolver);
@@ -79,26 +79,26 @@ public class StorageApp(ITypeResolver typeResolver, IRepoProvider repoProvider, 
         };
     }
     #region User Actions
-    private async Task RemoveFromUserStoreAction(IMelneviaServerContext arg1, RemoveFromUserStore arg2)
+    private async Task RemoveFromUserStoreAction(IMelneviaServerContext context, RemoveFromUserStore request)
     {
-        if (arg1.IsNotAuthenticated())
+        if (context.IsNotAuthenticated())
             return;
 
-        var repo = new RepoWrapper<IUserEntity>(repoProvider.GetUserRepo<IUserEntity>(arg2.ApplicationId, arg1.MelneviaIdSender), typeResolver);
-        await repo.Remove(arg2);
+        var repo = new RepoWrapper<IUserEntity>(repoProvider.GetUserRepo<IUserEntity>(request.ApplicationId, context.MelneviaIdSender), typeResolver);
+        await repo.Remove(request);
     }
 
-    private async Task<FindInStoreResult> FindInUserStoreAction(IMelneviaServerContext arg1, FindInUserStore arg2)
+    private async Task<FindInStoreResult> FindInUserStoreAction(IMelneviaServerContext context, FindInUserStore request)
     {
-        if(arg1.IsNotAuthenticated())
-            return new FindInStoreResult().WithError(translator, arg2, "notAuthenticated");
+        if(context.IsNotAuthenticated())
+            return new FindInStoreResult().WithError(translator, request, "notAuthenticated");
 
-        var customType = ResolveAllowedType<FindInStoreResult>(arg2.ApplicationId, arg2.Repository, arg2, out var error);
+        var customType = ResolveAllowedType<FindInStoreResult>(request.ApplicationId, request.Repository, request, out var error);
         if (error != null)
             return error;
 
-        var repo = new RepoWrapper<IUserEntity>(repoProvider.GetUserRepo<IUserEntity>(arg2.ApplicationId, arg1.MelneviaIdSender), typeResolver);
-        var result = await repo.Search(arg2, customType);
+        var repo = new RepoWrapper<IUserEntity>(repoProvider.GetUserRepo<IUserEntity>(request.ApplicationId, context.MelneviaIdSender), typeResolver);
+        var result = await repo.Search(request, customType);
         
         return new FindInStoreResult
         {
@@ -106,62 +106,62 @@ public class StorageApp(ITypeResolver typeResolver, IRepoProvider repoProvider, 
         };
     }
 
-    public async Task<StoreInStoreResult> StoreInUserStoreAction(IMelneviaServerContext context, StoreInUserStore arg2)
+    public async Task<StoreInStoreResult> StoreInUserStoreAction(IMelneviaServerContext context, StoreInUserStore request)
     {
         try
         {
             if (context.IsNotAuthenticated())
-                return new StoreInStoreResult().WithError(translator, arg2, "notAuthenticated");
+                return new StoreInStoreResult().WithError(translator, request, "notAuthenticated");
 
             IUserEntity? postData = null;
 
-            var customType = typeResolver.Resolve(arg2.TypeName);
+            var customType = typeResolver.Resolve(request.TypeName);
 
             if (customType == null)
             {
                 // applicationId may be present in the serialized data; best-effort extraction.
-                var appId = TryReadApplicationId(arg2) ?? string.Empty;
-                var resolved = appTypeRegistry.ResolveType(appId, arg2.TypeName);
+                var appId = TryReadApplicationId(request) ?? string.Empty;
+                var resolved = appTypeRegistry.ResolveType(appId, request.TypeName);
                 if (resolved == null)
                 {
-                    return new StoreInStoreResult { Success = false }.WithError(translator, arg2, "typeResolutionFailed", $"Type '{arg2.TypeName}' is not known and cannot be resolved for app '{appId}'");
+                    return new StoreInStoreResult { Success = false }.WithError(translator, request, "typeResolutionFailed", $"Type '{request.TypeName}' is not known and cannot be resolved for app '{appId}'");
                 }
             }
 
             if (customType != null)
             {
-                postData = RepoWrapper<IUserEntity>.ExtractData(arg2.TypeName, arg2, customType) as IUserEntity;
+                postData = RepoWrapper<IUserEntity>.ExtractData(request.TypeName, request, customType) as IUserEntity;
             }
 
             if (postData == null)
             {
-                var appId = TryReadApplicationId(arg2) ?? string.Empty;
-                var resolved = ResolveAllowedType<StoreInStoreResult>(appId, arg2.TypeName, arg2, out var error);
+                var appId = TryReadApplicationId(request) ?? string.Empty;
+                var resolved = ResolveAllowedType<StoreInStoreResult>(appId, request.TypeName, request, out var error);
                 if (error != null)
                     return error;
 
-                postData = RepoWrapper<IUserEntity>.ExtractData(arg2.TypeName, arg2, resolved) as IUserEntity;
+                postData = RepoWrapper<IUserEntity>.ExtractData(request.TypeName, request, resolved) as IUserEntity;
                 customType = resolved;
             }
 
             if(postData == null)
             {
-                return new StoreInStoreResult { Success = false }.WithError(translator, arg2, "storeFailed", "Entity extraction failed");
+                return new StoreInStoreResult { Success = false }.WithError(translator, request, "storeFailed", "Entity extraction failed");
             }
 
             postData.MelneviaUserId = context.MelneviaIdSender;
 
             // Built-in types need no registry check; only types of app registrations are validated.
-            var allowed = typeResolver.Resolve(arg2.TypeName) != null ? null : ValidateAllowed<StoreInStoreResult>(postData.ApplicationId, arg2.TypeName, arg2);
+            var allowed = typeResolver.Resolve(request.TypeName) != null ? null : ValidateAllowed<StoreInStoreResult>(postData.ApplicationId, request.TypeName, request);
             if (allowed != null)
                 return allowed;
 
             var repo = new RepoWrapper<IUserEntity>(repoProvider.GetUserRepo<IUserEntity>(postData), typeResolver);
-            await repo.StoreData(arg2, customType);
+            await repo.StoreData(request, customType);
         }
         catch (Exception ex)
         {
-            return new StoreInStoreResult { Success = false }.WithError(translator, arg2, "storeFailed", ex.Message);
+            return new StoreInStoreResult { Success = false }.WithError(translator, request, "storeFailed", ex.Message);
         }
 
         return new StoreInStoreResult

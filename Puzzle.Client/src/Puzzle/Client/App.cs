@@ -122,15 +122,15 @@ public class App : BaseThinClientApp
         public string? Id { get; set; }
     }
 
-    private Task<GameResult> GenerateSuccess(IThinClientContext arg1, MovePuzzleBoardResponse arg2)
+    private Task<GameResult> GenerateSuccess(IThinClientContext context, MovePuzzleBoardResponse response)
     {
         // Seed and steps are copied after Respond, so they hold the values from the finished
         // board.
-        var result = new GameResult().Respond(arg2);
-        result.Seed = arg2.Seed;
-        result.Steps = arg2.Steps;
+        var result = new GameResult().Respond(response);
+        result.Seed = response.Seed;
+        result.Steps = response.Steps;
 
-        result.Player = arg1.User;
+        result.Player = context.User;
 
         return Task.FromResult(result);
     }
