@@ -127,8 +127,8 @@ public class ContactsApp(ITranslator<T> translator, IContactsProvider contactsPr
 
         // The previous cache is read before it is overwritten, so contacts known only from it
         // survive the merge.
-        var contacts2 = await GetDeviceStorageContacts(context);
-        result.DeviceContacts.D.AddRange(contacts2?.D ?? new List<Contacts.Model.Contact>());
+        var previousCache = await GetDeviceStorageContacts(context);
+        result.DeviceContacts.D.AddRange(previousCache?.D ?? new List<Contacts.Model.Contact>());
         result.DeviceContacts.Touch();
         
         var deviceContacts = await GetDeviceContacts(context);

@@ -77,10 +77,10 @@ internal class MelneviaClient : IClient
     {
         var melneviaUserId = await MelneviaIdInSession();
         
-        var v = Transport.IsConnected;
-        var v1 = !string.IsNullOrWhiteSpace(melneviaUserId);
+        var connected = Transport.IsConnected;
+        var hasUser = !string.IsNullOrWhiteSpace(melneviaUserId);
         
-        return v & v1;
+        return connected & hasUser;
     }
 
     public event Func<MelneviaConnectionStatus, Task> SignedInStatusChange;
