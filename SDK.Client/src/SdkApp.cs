@@ -132,13 +132,7 @@ public class SdkApp : BaseThinClientApp
         // its subfolders are included.
         foreach (var file in files)
         {
-            // Use paths relative to project.Path for jsFilePath
-            string jsFileName = Path.GetRelativePath(project.Path, file);
-            // Each entry is rebuilt from the project folder plus the relative path. For example,
-            // Projects\X\lib\a.js is added as Projects\X\lib\a.js.
-            string jsFilePath = Path.Combine(project.Path, jsFileName);
-
-            jsPackage.Files.Add(new JSApplicationFile(jsFilePath));
+            jsPackage.Files.Add(new JSApplicationFile(file));
         }
 
         // No installation   
