@@ -154,6 +154,7 @@ public class StorageApp : BaseServerApp
             
             
             userEntity.MelneviaUserId = context.MelneviaIdSender;
+            arg2.D = userEntity;
 
             var allowedError = ValidateAllowed<StoreInStoreResult>(userEntity.ApplicationId, arg2.TypeName, arg2);
             if (allowedError != null) return allowedError;

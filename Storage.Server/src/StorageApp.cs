@@ -150,6 +150,8 @@ public class StorageApp(ITypeResolver typeResolver, IRepoProvider repoProvider, 
             }
 
             postData.MelneviaUserId = context.MelneviaIdSender;
+            // StoreData reads the entity from the request again, so it gets the stamped one.
+            request.D = postData;
 
             // Built-in types need no registry check; only types of app registrations are validated.
             var allowed = typeResolver.Resolve(request.TypeName) != null ? null : ValidateAllowed<StoreInStoreResult>(postData.ApplicationId, request.TypeName, request);
